@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class BasePanel : MonoBehaviour
+{
+	protected object[] parameter;
+
+	public void setActiveParameter(object[] param)
+	{
+		parameter = param;
+	}
+}

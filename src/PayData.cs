@@ -1,0 +1,8 @@
+using UnityEngine;
+using Common;
+
+public class PayData : Singleton<PayData> {
+    public string course_id;
+    public string goods_id;
+    public string title;
+}

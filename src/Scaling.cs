@@ -1,0 +1,108 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+/// <summary>
+/// 控制一个刻度条的滚动
+/// </summary>
+public class Scaling : MonoBehaviour, IPointerDownHandler, IDragHandler
+{
+    private GameObject shapeHints;
+    private Slider magnification;
+    private RectTransform harpsichord;
+    private Image noticeBoard;
+    private Scrollbar SizeScrollbar;
+    private Image centre;
+
+    private float offset;
+    private float  mouseDown;
+
+    private float mouseUp;
+
+    private Vector2 canvasl;
+
+    private bool sizeSC = true;
+    private float notsize;
+
+    // Use this for initialization
+    void Start()
+    {
+        harpsichord = GameObject.Find("Harpsichord").GetComponent<RectTransform>();
+        shapeHints = GameObject.Find("VirtualKeyboard");
+        noticeBoard = shapeHints.transform.Find("NoticeBoard").GetComponent<Image>();
+        magnification = shapeHints.transform.Find("NoticeBoard").Find("Magnification").GetComponent<Slider>();
+        magnification.onValueChanged.AddListener(onSliderValueChange);
+        SizeScrollbar = shapeHints.transform.Find("NoticeBoard").Find("Harpsichords").Find("SizeScrollbar").GetComponent<Scrollbar>();
+        centre = transform.Find("Centre").GetComponent<Image>();
+        canvasl = new Vector2((float)ScreenResolution.width, (float)ScreenResolution.height);
+        noticeBoard.transform.GetComponent<RectTransform>().sizeDelta = new Vector2(canvasl.x, noticeBoard.transform.GetComponent<RectTransform>().sizeDelta.y);
+        harpsichord.sizeDelta = new Vector2(canvasl.x, harpsichord.sizeDelta.y);
+
+        magnification.minValue = 12;
+        magnification.maxValue = 52;
+
+        notsize = canvasl.x * 0.6f;
+    }
+
+    private void onSliderValueChange(float value)
+    {
+        float width = canvasl.x/magnification.value;//计算出琴键组件的单个按键大小
+
+        harpsichord.sizeDelta = new Vector2(width*52,harpsichord.sizeDelta.y); //根据琴键值确定琴键键盘的宽度为52个键长
+
+        magnification.transform.Find("Text").GetComponent<Text>().text = magnification.value + "键";
+
+
+        float sizeScale = canvasl.x/(width*52);
+
+
+        SizeScrollbar.size = sizeScale;//设置滚轴条的大小
+
+        centre.transform.GetComponent<RectTransform>().sizeDelta = new Vector2(canvasl.x / harpsichord.sizeDelta.x * notsize, centre.transform.GetComponent<RectTransform>().sizeDelta.y);
+
+        float posXScale = (0 - harpsichord.anchoredPosition.x) / (width*52);
+
+        SizeScrollbar.value = posXScale;
+        centre.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(posXScale * notsize, centre.transform.GetComponent<RectTransform>().anchoredPosition.y);
+        
+        if(harpsichord.sizeDelta.x+harpsichord.anchoredPosition.x <= canvasl.x)
+        {
+            harpsichord.anchoredPosition = new Vector2(canvasl.x-harpsichord.sizeDelta.x,harpsichord.anchoredPosition.y);
+        }
+
+        if (magnification.value == magnification.maxValue)
+        {
+            centre.transform.GetComponent<RectTransform>().anchoredPosition = SizeScrollbar.transform.GetComponent<RectTransform>().anchoredPosition;
+        }
+    }
+
+    //当鼠标点下时，获取所点的坐标
+    public void OnPointerDown(PointerEventData eventData)
+    {
+        mouseDown = eventData.position.x;
+    }
+
+    /// <summary>
+    /// 当鼠标拖动时所产生的效果
+    /// </summary>
+    /// <param name="eventData"></param>
+    public void OnDrag(PointerEventData eventData)
+    {
+        mouseUp = eventData.position.x;
+        offset = mouseUp - mouseDown;   //计算鼠标拖的值
+        float width = canvasl.x / magnification.value;
+        Vector2 pos = harpsichord.sizeDelta;
+        harpsichord.anchoredPosition = new Vector2(canvasl.x - pos.x*SizeScrollbar.value - offset, harpsichord.anchoredPosition.y);
+        if (harpsichord.anchoredPosition.x >= 0)
+        {
+            harpsichord.anchoredPosition = new Vector2(0, harpsichord.anchoredPosition.y);
+        }
+        float posXScale = (0-harpsichord.anchoredPosition.x)/(width*52);
+        SizeScrollbar.value = posXScale;
+        centre.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(posXScale * notsize, centre.transform.GetComponent<RectTransform>().anchoredPosition.y);
+        if (pos.x + harpsichord.anchoredPosition.x <= canvasl.x)
+        {
+            harpsichord.anchoredPosition = new Vector2(canvasl.x - pos.x,harpsichord.anchoredPosition.y);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace SimpleJSON
+{
+    public static class JSON
+    {
+
+        public static JSONNode Parse(string aJSON)
+        {
+            return JSONNode.Parse(aJSON);
+        }
+    }
+}
