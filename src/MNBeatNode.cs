@@ -1337,8 +1337,8 @@ public class MNBeatNode : CCNode {
 			for (int i = this.beatRender.beatRenderIndex - 1; i >= 0; i--) {
 				BeatRender preBeatRender = this.beatRenderArr [i];
 				if (preBeatRender.isEmpty == 0) {
-					int dynamic = preBeatRender.noteRenderLinearArr [0].dynamic;
-					if (dynamic == preDynamicInt) {
+					int preDynamic = preBeatRender.noteRenderLinearArr [0].dynamic;
+					if (preDynamic == preDynamicInt) {
 						return;
 					}
 					break;

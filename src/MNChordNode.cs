@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using GameObjectExtend;
 using ZenriRen;
 
 public class MNChordNode : CCNode

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 
-using GameObjectExtend;
 using ZenriRen;
 
 public class MNEffectNode : CCNode

@@ -82,7 +82,7 @@ public class MessageCenterPanel_Process : MonoBehaviour
                 ClickListener.Get(item).onClick = (go) =>
                 {
                     Debug.Log(" 网页 : messagePanelClick " + index);
-                    NativeBridgeHelper.OpenURL(data[index]["url"], NativeURLOpenType.WebBrowser);
+                    NativeBridgeHelper.OpenURL(data[index]["url"], (int)NativeURLOpenType.WebBrowser);
                 };
 
                 break;

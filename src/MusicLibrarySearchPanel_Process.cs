@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Common;
 using System;
 using System.Collections.Generic;
 using SimpleJSON;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Music.GameScoreSpace;
+using GameScoreSpace;
 using DG.Tweening;
 using System;
 using LitJson;
@@ -115,10 +115,10 @@ public class OpernSharePanel : MonoBehaviour {
         resultLineObj3.setContentSizeY(0);
         resultLineObj4.setContentSizeY(0);
         float resultLineHeigth = 300;
-        resultLineObj1.transform.DOSizeDelta(new Vector2(32, exactlyPercent * resultLineHeigth), 0.4f).SetDelay(0.5f);
-        resultLineObj2.transform.DOSizeDelta(new Vector2(32, nicePercent * resultLineHeigth), 0.4f).SetDelay(0.7f);
-        resultLineObj3.transform.DOSizeDelta(new Vector2(32, goodPercent * resultLineHeigth), 0.4f).SetDelay(0.9f);
-        resultLineObj4.transform.DOSizeDelta(new Vector2(32, wurng * resultLineHeigth), 0.4f).SetDelay(1.1f);
+        ((RectTransform)resultLineObj1.transform).DOSizeDelta(new Vector2(32, exactlyPercent * resultLineHeigth), 0.4f).SetDelay(0.5f);
+        ((RectTransform)resultLineObj2.transform).DOSizeDelta(new Vector2(32, nicePercent * resultLineHeigth), 0.4f).SetDelay(0.7f);
+        ((RectTransform)resultLineObj3.transform).DOSizeDelta(new Vector2(32, goodPercent * resultLineHeigth), 0.4f).SetDelay(0.9f);
+        ((RectTransform)resultLineObj4.transform).DOSizeDelta(new Vector2(32, wurng * resultLineHeigth), 0.4f).SetDelay(1.1f);
 
         resultNumText1.text = exactlyCount.ToString();
         resultNumText2.text = niceCount.ToString();

@@ -1,7 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;
-using Common;
 
 public class PayModalPanel_Process : MonoBehaviour {
 
@@ -94,7 +93,7 @@ public class PayModalPanel_Process : MonoBehaviour {
     void Pay(string channel)
     {
         Debug.Log("good_id : " + good_id + " channel : " + channel);
-        PayHelper.Instance.PayCharge(good_id, channel);
+        PayHelper.Instance.PayCharge(good_id, channel, good_id);
     }
 
     public bool WxSwitch

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Common;
 using SimpleJSON;
 
 public class PayPanel_Process : BasePanel {

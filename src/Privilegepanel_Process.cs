@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Common;
 using BestHTTP;
 using SimpleJSON;
 using System;
@@ -37,13 +36,13 @@ public class PrivilegePanel_Process : MonoBehaviour
             {
                 case 1:
                     image.sprite = Resources.Load<Sprite>("Textures/Pay/vip_silver");
-                    date.text = "到期时间\n" + Common.UtilTools.GetTime(UserHelper.Instance.myUserData.endTime, 3);
+                    date.text = "到期时间\n" + UtilTools.GetTime(UserHelper.Instance.myUserData.endTime, 3);
                     bottomBtn.GetComponentInChildren<Text>().text = "升级会员";
                     isGold = false;
                     break;
                 case 2:
                     image.sprite = Resources.Load<Sprite>("Textures/Pay/vip_silver");
-                    date.text = "到期时间\n" + Common.UtilTools.GetTime(UserHelper.Instance.myUserData.endTime, 3);
+                    date.text = "到期时间\n" + UtilTools.GetTime(UserHelper.Instance.myUserData.endTime, 3);
                     bottomBtn.GetComponentInChildren<Text>().text = "购买会员";
                     isGold = false;
                     break;

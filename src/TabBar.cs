@@ -67,7 +67,7 @@ public class TabBar : MonoBehaviour {
 		if (data != null && data.Length > 0) {
 			// All children are hidden first, so clones left over from a longer earlier array stay
 			// hidden; only the tabs used are switched back on.
-			List<GameObject> list = gameObject.getChildren (contentGameObject);
+			List<GameObject> list = contentGameObject.getChildren ();
             foreach (GameObject go in list) {
 				go.SetActive(false);
 			}

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using System.Linq;
 using UnityEngine;
-using AudioAnalyze;
 using PtrConvert;
 
 namespace AudioProcess
@@ -131,7 +130,7 @@ namespace AudioProcess
             IntPtr tempSfft_referArr = IntPtr.Zero;
             IntPtr tempSfft_tieArr = IntPtr.Zero;
             IntPtr tempSfft_validArr = IntPtr.Zero;
-            IntPtr tempAudioDispatch = unConvertAudioEvent(audioEvent, ref tempSoundArr, ref temp_tuneArr, ref tempTempoArr, ref tempSfft_referArr, ref tempSfft_tieArr, ref tempSfft_validArr);
+            IntPtr tempAudioDispatch = unConvertAudioEvent(audioEvent, ref tempSoundArr, ref temp_tuneArr, ref tempSfft_referArr, ref tempSfft_tieArr, ref tempSfft_validArr);
             if (!PlatformUtil.isWin()) AudioProcess_Internal.audioProcess_audioDispatch(audioProcessPtr, tempAudioDispatch);
             if (tempSoundArr != IntPtr.Zero) Marshal.FreeHGlobal(tempSoundArr);
             if (temp_tuneArr != IntPtr.Zero) Marshal.FreeHGlobal(temp_tuneArr);

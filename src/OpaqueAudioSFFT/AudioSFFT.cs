@@ -1,6 +1,7 @@
 using System.Runtime.InteropServices;
 using System;
 using UnityEngine;
+using MyDll;
 
 namespace OpaqueAudioSFFT
 {
