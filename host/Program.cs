@@ -32,6 +32,7 @@ static class Program
             LogType.Exception => "Exception: " + line,
             _ => "Error: " + line
         });
+        AudioPluginBridge.Start();   // the phone's audio plug-in: native audio results reach AndroidCallbackHelper
         Engine.Boot("AppLaunchScene_" + app);
 
         var lines = new BlockingCollection<string>();

@@ -1299,6 +1299,7 @@ public class DancingBallScene : MonoBehaviour
 			// Being more than 1.05 units from the brick's centre horizontally counts as a fall.
 			// Reaching a gap brick without an active jump also ends the run, and so does reaching
 			// a step-up brick while the ball is still below it.
+			if (moveType==2 || GetDisTanceIgnoreY (ball.position, this.currentBrick.pos) > 1.05f || (this.currentBrick.roadType == 3 && !canJump)) Debug.Log("G1DBG fail t=" + currentTime + " brick=" + currentBrick.index + " type=" + currentBrick.roadType + " ball=" + ball.position + " brickpos=" + currentBrick.pos + " jump=" + canJump);
 			if (GetDisTanceIgnoreY (ball.position, this.currentBrick.pos) > 1.05f) {//普通掉下去了
 				this.moveType = 2;
 			} else if (this.currentBrick.roadType == 3 && !canJump) {//跳跃失败了
@@ -1345,6 +1346,7 @@ public class DancingBallScene : MonoBehaviour
 		// perfect, up to 0.35 is good. Beyond that, only the miss effect plays and no counter
 		// changes.
 		var dis = GetDisTanceIgnoreY(brick.pos,ballPos);
+		Debug.Log("G1DBG tap t=" + currentTime + " road=" + roadIndex + " brick=" + brick.index + " type=" + brick.roadType + " next=" + (nextBrick==null?-9:nextBrick.roadType) + " dis=" + dis + " dot=" + Vector3.Dot (brick.dir, this.currentDir) + " ball=" + ballPos);
 
 		// On a straight brick, or when a step down is next, a tap that leaves the ball facing
 		// sideways or backwards counts as poor.
@@ -1710,7 +1712,7 @@ public class DancingBallScene : MonoBehaviour
 				ShowShareResultPanel();
 			});
 		} else if (_type == 0 && restartLimit <= restartTimes) {//被淘汰了
-
+			totalScore = perfectClick * 10 + goodClick * 6 + poorClick * 4;
 			ShowShareResultPanel ();
 
 		} else if (_type == 1) {

@@ -63,7 +63,7 @@ public class GuZhengManager : MonoBehaviour
     /// <summary>
     /// 当前演奏的母弦当前左手触摸的弦
     /// </summary>
-    public int leftTouchStringIndex = 0;
+    public int leftTouchStringIndex = -1;
 
     /// <summary>
     /// 保存弦父物体

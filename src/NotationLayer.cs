@@ -73,7 +73,7 @@ public abstract class NotationLayer : MonoBehaviour
     private List<int[]> visibleArr = new List<int[]>();
     private List<float[]> measureOffsetArr = new List<float[]>();
     private List<Expect> expects = new List<Expect>();
-    private Queue<int> audioPending = new Queue<int>();
+    private List<int> audioPending = new List<int>();
     private int nextIndex, passIndex;
     private bool waiting;
     private int isRun;
@@ -118,6 +118,7 @@ public abstract class NotationLayer : MonoBehaviour
         BeatRender[] beatArr = msRender.trackRenderArr[0].beatRenderArr;
         if (msRender.totalTime <= 0 && beatArr.Length > 0) msRender.totalTime = beatArr[beatArr.Length - 1].beatOffsetTime + beatArr[beatArr.Length - 1].beatTime;
         leftHandTrackIndex = msRender.trackNum > 1 ? 1 : -1;
+        handMode = leftHandTrackIndex == -1 ? 0 : 2;
 
         initPools();
         initView();
@@ -458,7 +459,9 @@ public abstract class NotationLayer : MonoBehaviour
                 }
                 break;
             }
-            if (!e.done && curTime <= e.time + JudgeWindow * speed) break;
+            // 音频识别要等识别结果(拍子时长之内)
+            float window = JudgeWindow * speed + (playMode == PlayMode.AudioProcess ? e.duration : 0);
+            if (!e.done && curTime <= e.time + window) break;
             if (!e.done) judge(passIndex, 0, 0);
             passIndex++;
         }
@@ -486,8 +489,8 @@ public abstract class NotationLayer : MonoBehaviour
             e.hit[k] = true;
             if (Array.IndexOf(e.hit, false) < 0)
             {
-                // 偏移以50毫秒为单位(±3以内为准确)
-                judge(i, 1, (int)Math.Round((curTime - e.time) / speed * 20));
+                // 偏移以20毫秒为单位(与音频识别相同, ±3以内为准确)
+                judge(i, 1, (int)Math.Round((curTime - e.time) / speed * 50));
             }
             return;
         }
@@ -505,17 +508,19 @@ public abstract class NotationLayer : MonoBehaviour
         audioEvent.beatIndex = e.beat;
         audioEvent._tuneArr = trackRender.tuneArr;
         audioEvent._adKey = trackRender._adKey;
-        audioPending.Enqueue(index);
+        audioPending.Add(index);
         AudioProcess.AudioProcess.audioDispatch(audioEvent);
     }
 
     /// <summary>
-    /// The recognizer's answer for the oldest beat dispatched to it.
+    /// The recognizer's answer for a dispatched beat (reserve = its beatIndex; else the oldest).
     /// </summary>
     private void onStaveCallback(int status, int reserve, int isExistEndPoint, int offsetTime)
     {
         if (audioPending.Count == 0 || isRun != 1) return;
-        int index = audioPending.Dequeue();
+        int k = audioPending.FindIndex(i => expects[i].beat == reserve);
+        int index = audioPending[k < 0 ? 0 : k];
+        audioPending.RemoveAt(k < 0 ? 0 : k);
         if (!expects[index].done) judge(index, status, offsetTime);
     }
 

@@ -150,7 +150,7 @@ public class WhiteBlockGameManager : MonoBehaviour
         scoreNum = 0;
         scoreText.text = "0";
         isResurrection = isShowTime = isCurTime = false;
-        blockParent.anchoredPosition = new Vector2(0, 200);
+        blockParent.anchoredPosition = new Vector2(0, viewHeight / 2);
         startCountdown();
     }
 

@@ -179,7 +179,7 @@ typedef struct { uint64_t timeStamp; float duration; int *soundArr; int soundLen
   int sfftFlag, sfft_isFirst; float *sfft_referFreArr; int sfft_referLength; float *sfft_tieFreArr; int sfft_tieFreLength;
   float *sfft_validFreArr; int sfft_validFreLength; int sfft_isBeforeSame, sfft_enableDetectEndPoint; } AudioEvent;
 /* an expected beat: its frequencies are sfft_referFreArr when given, else soundArr read as MIDI pitches (values 21..108),
-   else soundArr as (string, fret) pairs on _tuneArr */
+   else soundArr as (string, fret) pairs on _tuneArr; string 0 (no string, as the score engine stand-in writes) = the fret is the MIDI pitch */
 void audioProcess_audioDispatch(void *p, AudioEvent *ev) { L;
   AP *a = ok(p); if (!a || !ev) { U; return; }
   if (a->nex == 64) { int k = 0; for (int i = 0; i < 64; i++) if (!a->ex[i].done) a->ex[k++] = a->ex[i]; a->nex = k; if (k == 64) a->nex = 63; }
@@ -189,7 +189,7 @@ void audioProcess_audioDispatch(void *p, AudioEvent *ev) { L;
     int midi = 1; for (int i = 0; i < ev->soundLength; i++) if (ev->soundArr[i] < 21 || ev->soundArr[i] > 108) midi = 0;
     if (midi) for (int i = 0; i < ev->soundLength && e->nf < 16; i++) e->fre[e->nf++] = midi_fre(ev->soundArr[i]);
     else for (int i = 0; i + 1 < ev->soundLength && e->nf < 16; i += 2) { int s = ev->soundArr[i] - 1;
-      int open = ev->_tuneArr && s >= 0 && s < ev->_stringNum ? ev->_tuneArr[s] : 64; e->fre[e->nf++] = midi_fre(open + ev->soundArr[i + 1]); }
+      int open = s < 0 ? 0 : ev->_tuneArr && s < ev->_stringNum ? ev->_tuneArr[s] : 64; e->fre[e->nf++] = midi_fre(open + ev->soundArr[i + 1]); }
   }
   if (e->nf == 0) e->done = 1;
  U; }

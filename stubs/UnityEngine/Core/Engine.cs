@@ -122,7 +122,7 @@ namespace UnityEngine
         public static void Touch(Vector2 position, TouchPhase phase) => Input.Touch(position, phase);
 
         // ---------- components and lifecycle ----------
-        static readonly HashSet<string> s_NotPlaceholders = new HashSet<string> { "EventSystem", "AudioListener", "SpriteRenderer" };
+        static readonly HashSet<string> s_NotPlaceholders = new HashSet<string> { "EventSystem", "AudioListener", "SpriteRenderer", "TextMesh" };
         internal static bool IsPlaceholderType(Type t) =>
             t.Assembly == typeof(Object).Assembly && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract
             && !t.ContainsGenericParameters && !s_NotPlaceholders.Contains(t.Name);

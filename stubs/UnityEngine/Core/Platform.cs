@@ -14,7 +14,6 @@ namespace UnityEngine
         WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17
     }
     public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
-    public enum SystemLanguage { Chinese = 6, English = 10, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42 }
 
     public static class Application
     {
@@ -26,13 +25,11 @@ namespace UnityEngine
         public static bool isFocused => true;
         public static bool runInBackground { get; set; }
         public static string version => "1.0.0";
-        public static string unityVersion => "2018.4.36f1";
         public static string identifier => "com.example.instrument";
         [Obsolete] public static string bundleIdentifier => identifier;
         public static string productName => "Instrument";
         public static string companyName => "Example";
         public static int targetFrameRate { get; set; } = -1;
-        public static SystemLanguage systemLanguage => SystemLanguage.ChineseSimplified;
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
         public static string persistentDataPath
         {
@@ -53,7 +50,7 @@ namespace UnityEngine
         public static void Quit() { Debug.Log("[android] app quits"); Engine.QuitRequested = true; }
         public static void OpenURL(string url) => Debug.Log("[android] openURL " + url);
         public static event Action<string, string, LogType> logMessageReceived;
-        internal static void Reset() { s_Data = null; logMessageReceived = null; }
+        internal static void Reset() { s_Data = null; logMessageReceived = SceneManagement.SceneManager.Prune(logMessageReceived); }
         internal static void RaiseLog(string msg, string stack, LogType t) => logMessageReceived?.Invoke(msg, stack, t);
     }
 
@@ -88,8 +85,6 @@ namespace UnityEngine
         public static bool autorotateToLandscapeRight { get; set; } = true;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
-        public static Resolution[] resolutions => new[] { currentResolution };
-        public static Rect safeArea => new Rect(0, 0, width, height);
         public static void SetResolution(int w, int h, bool fullscreen) => SetResolution(w, h, fullscreen, 0);
         public static void SetResolution(int w, int h, bool fullscreen, int preferredRefreshRate)
         {
@@ -102,7 +97,6 @@ namespace UnityEngine
     {
         public static string deviceModel => "Android Phone";
         public static string deviceName => "Android Phone";
-        public static string deviceUniqueIdentifier => "00000000-stand-in-device";
         public static string operatingSystem => "Android OS 9 / API-28";
         public static int systemMemorySize => 4096;
         public static int graphicsMemorySize => 1024;
@@ -201,7 +195,7 @@ namespace UnityEngine
             {
                 Application.RaiseLog(e.GetType().Name + ": " + e.Message, e.StackTrace, LogType.Exception);
                 // the engine's reflection calls are not the app's: leave them out of the trace
-                Engine.EmitLog(LogType.Exception, string.Join("\n", e.ToString().Split('\n').Where(l => !l.Contains(" System.Reflection.") && !l.Contains(" UnityEngine.Engine."))));
+                Engine.EmitLog(LogType.Exception, string.Join("\n", e.ToString().Split('\n').Where(l => !l.Contains(" System.Reflection.") && !l.Contains(" InvokeStub_") && !l.Contains(" UnityEngine.Engine."))));
             }
         }
         static readonly Logger s_Logger = new Logger(new Handler());
@@ -235,13 +229,10 @@ namespace UnityEngine
         public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception exception) => s_Logger.LogException(exception);
         public static void LogException(Exception exception, Object context) => s_Logger.LogException(exception);
-        public static void LogAssertion(object message) => Emit(LogType.Assert, Str(message));
         public static void Assert(bool condition) { if (!condition) Emit(LogType.Assert, "Assertion failed"); }
         public static void Assert(bool condition, object message) { if (!condition) Emit(LogType.Assert, Str(message)); }
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void Break() { }
     }
 
     public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
@@ -272,20 +263,13 @@ namespace UnityEngine
         public static bool GetKeyDown(string name) => GetKeyDown(Parse(name));
         public static bool GetKeyUp(string name) => GetKeyUp(Parse(name));
         static KeyCode Parse(string n) => Enum.TryParse<KeyCode>(n, true, out var k) ? k : KeyCode.None;
-        public static bool anyKey => s_Held.Count > 0;
-        public static bool anyKeyDown => s_Down.Count > 0;
         public static Vector3 mousePosition { get; internal set; }
-        public static bool GetMouseButton(int button) => button == 0 && s_Touches.Count > 0;
-        public static bool GetMouseButtonDown(int button) => button == 0 && s_Touches.Any(t => t.phase == TouchPhase.Began);
-        public static bool GetMouseButtonUp(int button) => button == 0 && s_Touches.Any(t => t.phase == TouchPhase.Ended);
-        public static float GetAxis(string axisName) => 0f;
         public static int touchCount => s_Touches.Count;
         public static Touch[] touches => s_Touches.ToArray();
         public static Touch GetTouch(int index) => s_Touches[index];
         public static bool touchSupported => true;
         public static bool touchPressureSupported => false;
         public static bool multiTouchEnabled { get; set; } = true;
-        public static Vector3 acceleration => new Vector3(0, -1, 0);
 
         // host side: a key press is down for one frame and up the next
         internal static void PressKey(KeyCode k) { s_Down.Add(k); s_Held.Add(k); s_Release.Add(k); }

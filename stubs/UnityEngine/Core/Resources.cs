@@ -91,12 +91,6 @@ namespace UnityEngine
             return o;
         }
 
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            var one = Load<T>(path);
-            return one != null ? new[] { one } : new T[0];
-        }
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.isDone = true; return op; }
-        public static void UnloadAsset(Object assetToUnload) { }
     }
 }

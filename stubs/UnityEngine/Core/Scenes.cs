@@ -58,11 +58,6 @@ namespace UnityEngine.SceneManagement
     public static class SceneUtility
     {
         public static int GetBuildIndexByScenePath(string scenePath) => SceneManager.BuildIndex(scenePath);
-        public static string GetScenePathByBuildIndex(int buildIndex)
-        {
-            var all = SceneManager.BuildScenes();
-            return buildIndex >= 0 && buildIndex < all.Length ? "Assets/Scenes/" + all[buildIndex] + ".unity" : "";
-        }
     }
 
     public static class SceneManager
@@ -80,7 +75,6 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene, Scene> activeSceneChanged;
 
         public static int sceneCount => s_Scenes.Count;
-        public static int sceneCountInBuildSettings => BuildScenes().Length;
         public static Scene GetActiveScene() => ActiveData().Handle;
         public static bool SetActiveScene(Scene scene)
         {
@@ -97,14 +91,11 @@ namespace UnityEngine.SceneManagement
             return s_Scenes[index].Handle;
         }
         public static Scene GetSceneByName(string name) => s_Scenes.FirstOrDefault(s => s.name == name || s.path == name)?.Handle ?? default(Scene);
-        public static Scene GetSceneByBuildIndex(int index) => s_Scenes.FirstOrDefault(s => s.buildIndex == index)?.Handle ?? default(Scene);
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(SceneName(sceneBuildIndex), LoadSceneMode.Single);
         // Unity finishes LoadScene in the next frame.
         public static void LoadScene(string sceneName, LoadSceneMode mode) => LoadSceneAsync(sceneName, mode);
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => LoadSceneAsync(SceneName(sceneBuildIndex), mode);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             if (BuildIndex(sceneName) < 0)
@@ -121,15 +112,6 @@ namespace UnityEngine.SceneManagement
         public static bool UnloadScene(Scene scene) => Unload(scene.Data);
         [Obsolete("Use SceneManager.UnloadSceneAsync.")]
         public static bool UnloadScene(string sceneName) => Unload(GetSceneByName(sceneName).Data);
-        public static AsyncOperation UnloadSceneAsync(Scene scene) => UnloadAsync(scene.Data);
-        public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadAsync(GetSceneByName(sceneName).Data);
-        static AsyncOperation UnloadAsync(SceneData d)
-        {
-            if (d == null || !d.isLoaded) { Debug.LogError("Scene to unload is invalid"); return null; }
-            var op = new AsyncOperation();
-            Engine.MainContext.Post(_ => { Unload(d); op.isDone = true; }, null);
-            return op;
-        }
 
         // ---------- engine side ----------
         internal static SceneData Get(int handle) => handle != 0 && s_ByHandle.TryGetValue(handle, out var d) ? d : null;
@@ -142,7 +124,6 @@ namespace UnityEngine.SceneManagement
             if (string.IsNullOrEmpty(scenePath)) return -1;
             return Array.IndexOf(BuildScenes(), Path.GetFileNameWithoutExtension(scenePath));
         }
-        static string SceneName(int index) { var all = BuildScenes(); return index >= 0 && index < all.Length ? all[index] : "#" + index; }
 
         static SceneData NewScene(string name)
         {
@@ -167,9 +148,13 @@ namespace UnityEngine.SceneManagement
             foreach (var d in s_Scenes.Concat(s_DontDestroy != null ? new[] { s_DontDestroy } : new SceneData[0]).ToArray())
                 foreach (var t in d.roots.ToArray()) Engine.DestroyNow(t.gameObject);
             s_Scenes.Clear(); s_ByHandle.Clear(); s_Pending.Clear();
-            sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null;
+            sceneLoaded = Prune(sceneLoaded); sceneUnloaded = Prune(sceneUnloaded); activeSceneChanged = Prune(activeSceneChanged);
             s_Active = null; s_DontDestroy = null;
         }
+
+        // Handlers of scripts destroyed by a new Boot go; others (a test's, the host's) stay.
+        internal static T Prune<T>(T d) where T : Delegate =>
+            d == null ? null : (T)Delegate.Combine(d.GetInvocationList().Where(h => !(h.Target is Object o) || o).ToArray());
 
         internal static void AddRoot(GameObject go, SceneData d)
         {

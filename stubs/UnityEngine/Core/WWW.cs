@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.WWW / WWWForm and JsonUtility. WWW reads files (file://, jar:file://, plain paths)
+// Stand-in for UnityEngine.WWW and JsonUtility. WWW reads files (file://, jar:file://, plain paths)
 // and fetches http(s) from this machine only, on a worker; callers see the result on the main thread.
 using System;
 using System.Collections;
@@ -13,15 +13,6 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWWForm
-    {
-        internal readonly List<KeyValuePair<string, string>> m_Fields = new List<KeyValuePair<string, string>>();
-        public void AddField(string fieldName, string value) => m_Fields.Add(new KeyValuePair<string, string>(fieldName, value));
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
-        public Dictionary<string, string> headers => new Dictionary<string, string>();
-        public byte[] data => Encoding.UTF8.GetBytes(string.Join("&", m_Fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value))));
-    }
-
     [Obsolete("Use UnityWebRequest")]
     public class WWW : CustomYieldInstruction, IDisposable
     {
@@ -31,9 +22,7 @@ namespace UnityEngine
         string m_Error;
         public string url { get; }
 
-        public WWW(string url) : this(url, (byte[])null) { }
-        public WWW(string url, WWWForm form) : this(url, form?.data) { }
-        public WWW(string url, byte[] postData)
+        public WWW(string url)
         {
             this.url = url;
             Task.Run(async () =>
@@ -45,7 +34,7 @@ namespace UnityEngine
                     else if (!IsLocalHost(url)) { Debug.Log("[network] blocked (not this machine): " + url); m_Error = "Cannot resolve destination host"; }
                     else
                     {
-                        var resp = postData == null ? await s_Http.GetAsync(url) : await s_Http.PostAsync(url, new ByteArrayContent(postData));
+                        var resp = await s_Http.GetAsync(url);
                         m_Bytes = await resp.Content.ReadAsByteArrayAsync();
                         if (!resp.IsSuccessStatusCode) m_Error = (int)resp.StatusCode + " " + resp.ReasonPhrase;
                     }
@@ -83,7 +72,6 @@ namespace UnityEngine
 
         public static string EscapeURL(string s) => EscapeURL(s, Encoding.UTF8);
         public static string EscapeURL(string s, Encoding e) => s == null ? null : Uri.EscapeDataString(s).Replace("%20", "+");
-        public static string UnEscapeURL(string s) => s == null ? null : Uri.UnescapeDataString(s.Replace("+", " "));
     }
 
     public static class JsonUtility
@@ -105,7 +93,6 @@ namespace UnityEngine
             FromNode(JsonNode.Parse(json), type, o);
             return o;
         }
-        public static void FromJsonOverwrite(string json, object objectToOverwrite) => FromNode(JsonNode.Parse(json), objectToOverwrite.GetType(), objectToOverwrite);
 
         static JsonNode ToNode(object v, Type t)
         {
