@@ -103,6 +103,7 @@ public class AISceneManager : UnitySingleton<AISceneManager>
 
 			Scene currentScene = _loadedSceneStack.Pop();
 			Scene lastScene = _loadedSceneStack.Peek();
+			if (_sceneParamsStack.Count > 0) _sceneParamsStack.Pop();
             if (lastScene.name.Equals("MainUIScene"))
             {
                 ScreenResolution.resetRealRatio();

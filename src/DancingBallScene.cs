@@ -1299,7 +1299,6 @@ public class DancingBallScene : MonoBehaviour
 			// Being more than 1.05 units from the brick's centre horizontally counts as a fall.
 			// Reaching a gap brick without an active jump also ends the run, and so does reaching
 			// a step-up brick while the ball is still below it.
-			if (moveType==2 || GetDisTanceIgnoreY (ball.position, this.currentBrick.pos) > 1.05f || (this.currentBrick.roadType == 3 && !canJump)) Debug.Log("G1DBG fail t=" + currentTime + " brick=" + currentBrick.index + " type=" + currentBrick.roadType + " ball=" + ball.position + " brickpos=" + currentBrick.pos + " jump=" + canJump);
 			if (GetDisTanceIgnoreY (ball.position, this.currentBrick.pos) > 1.05f) {//普通掉下去了
 				this.moveType = 2;
 			} else if (this.currentBrick.roadType == 3 && !canJump) {//跳跃失败了
@@ -1346,12 +1345,11 @@ public class DancingBallScene : MonoBehaviour
 		// perfect, up to 0.35 is good. Beyond that, only the miss effect plays and no counter
 		// changes.
 		var dis = GetDisTanceIgnoreY(brick.pos,ballPos);
-		Debug.Log("G1DBG tap t=" + currentTime + " road=" + roadIndex + " brick=" + brick.index + " type=" + brick.roadType + " next=" + (nextBrick==null?-9:nextBrick.roadType) + " dis=" + dis + " dot=" + Vector3.Dot (brick.dir, this.currentDir) + " ball=" + ballPos);
 
 		// On a straight brick, or when a step down is next, a tap that leaves the ball facing
 		// sideways or backwards counts as poor.
 		if (brick.roadType == 0 || (this.nextBrick != null && this.nextBrick.roadType == 5)) {
-			if (Vector3.Dot (brick.dir, this.currentDir) <= 0) {
+			if (Vector3.Dot (brick.dir, this.currentDir) <= 0 && !this.needCorrect) {
 				poorClick++;
 				StartCoroutine(this.CreateEffect(brick.pos,"effects2",1f));
 				return;
@@ -1626,7 +1624,7 @@ public class DancingBallScene : MonoBehaviour
 		StartCoroutine (DelayBegin (2f, () => {
 			InitUI ();
 			moveType = 0;
-			currentTrainBeatNum = 0;
+			currentTrainBeatNum = totalBeatNum;
 		}));
 	}
 	/// <summary>
@@ -1691,6 +1689,7 @@ public class DancingBallScene : MonoBehaviour
 		overDescTescText.gameObject.SetActive (false);
 		if (_type == 0 && restartLimit > restartTimes) {
 			overTitleText.text = "立即复活？";
+			overScoreText.gameObject.SetActive (true);
 				overGoOnBtnTrans.gameObject.SetActive (false);
 				overReviveBtnTrans.gameObject.SetActive (true);
 			// Perfect taps score 10, good 6, poor 4. For example, 5 perfect, 3 good and 2 poor

@@ -27,13 +27,15 @@ namespace MyDll
             for (int i = 0; i < n; i++)
             {
                 float fre = info.freArr[i];
-                float lower = fre / semi, upper = fre * semi;
+                float lower = 0f, upper = float.MaxValue;
                 for (int j = 0; j < info.freArr.Length; j++)
                 {
                     float f = info.freArr[j];
                     if (f < fre && f > lower) lower = f;
                     if (f > fre && f < upper) upper = f;
                 }
+                if (lower == 0f) lower = fre / semi;
+                if (upper == float.MaxValue) upper = fre * semi;
                 float min = (float)Math.Sqrt(lower * fre), max = (float)Math.Sqrt(upper * fre);
                 string name = info.keys != null && i < info.keys.Length ? info.keys[i] : "";
                 rules[i] = new TunerRule(i, name, fre, min, max, 120f / Math.Max(0.01f, max - fre), name);

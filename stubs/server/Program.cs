@@ -481,8 +481,7 @@ class State
         string pid = J.S(seed["game"], "pid");
         foreach (var s in seed["users"]?.AsArray() ?? new JsonArray())
         {
-            var u = new User { Uid = J.I(s, "uid"), Phone = J.S(s, "phone"), Name = J.S(s, "name"), VipType = J.I(s, "vip_type") };
-            if (u.VipType > 0) u.VipEnd = DateTimeOffset.UtcNow.AddDays(J.I(s, "vip_days")).ToUnixTimeSeconds();
+            var u = new User { Uid = J.I(s, "uid"), Phone = J.S(s, "phone"), Name = J.S(s, "name") };   // never VIP: only /test/set_vip makes one
             foreach (var kv in s!["ball"]?.AsObject() ?? new JsonObject()) Board($"ball:{pid}:{kv.Key}")[u.Uid] = (int)kv.Value!;
             foreach (var kv in s["ranking"]?.AsObject() ?? new JsonObject()) Board("score:" + kv.Key)[u.Uid] = (int)kv.Value!;
             Users.Add(u);

@@ -23,17 +23,19 @@ public static class Backend
         }
     }
 
-    /// <summary>Starts the server if it isn't running (or restarts it with other settings) and returns its address.</summary>
+    /// <summary>Starts the server if it isn't running (or restarts it, on the same address, with other settings).</summary>
     public static string Start(Dictionary<string, string> env = null)
     {
         lock (s_Lock)
         {
             if (s_Server != null && !s_Server.HasExited && env == null) return Url;
             Stop();
-            var l = new TcpListener(IPAddress.Loopback, 0); l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
-            Url = "http://127.0.0.1:" + port + "/";
-            var dll = Directory.GetFiles(Path.Combine(RepoRoot, "stubs", "server", "bin"), "Server.dll", SearchOption.AllDirectories).First();
+            if (Url == null)
+            {
+                var l = new TcpListener(IPAddress.Loopback, 0); l.Start();
+                Url = "http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port + "/"; l.Stop();
+            }
+            var dll = Directory.GetFiles(Path.Combine(RepoRoot, "stubs", "server", "bin"), "AppServer.dll", SearchOption.AllDirectories).First();
             var psi = new ProcessStartInfo("dotnet", "\"" + dll + "\"")
             {
                 RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false,
