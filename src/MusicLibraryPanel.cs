@@ -400,6 +400,8 @@ public class MusicLibraryPanel : MonoBehaviour {
 
 
 
+        // The title and collections blocks of the previous load are removed, so a tab switch does not pile them up.
+        foreach (GameObject old in scrollContent.getChildren()) if (old.name == scroresTitleObj.name + "(Clone)" || old.name == compilationsObj.name + "(Clone)") GameObject.Destroy(old);
         GameObject scroresTitleClone = GameObject.Instantiate(scroresTitleObj);
         scroresTitleClone.layer = scrollContent.layer;
         scroresTitleClone.transform.SetParent(scrollContent.transform, false);
