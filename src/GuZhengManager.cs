@@ -211,6 +211,11 @@ public class GuZhengManager : MonoBehaviour
         });
     }
 
+    void Update()
+    {
+        Timer();
+    }
+
     void Timer()
     {
         if (isTimer == 1)

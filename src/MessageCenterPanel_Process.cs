@@ -93,7 +93,7 @@ public class MessageCenterPanel_Process : MonoBehaviour
                 {
                     Debug.Log(" 支付 : messagePanelClick " + index);
 
-                    PanelManager.Instance.ShowPanle(UIName.PayPanel, null, data[index]["id"]);
+                    PanelManager.Instance.ShowPanle(UIName.PayPanel, null, (string)data[index]["id"]);
                 };
                 break;
             }

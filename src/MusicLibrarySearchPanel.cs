@@ -93,6 +93,7 @@ public class MusicLibrarySearchPanel : MonoBehaviour
 					}
 					else
 					{
+						curPage = 0;
 						reqSearch(inputField.text);
 					}
 
