@@ -159,10 +159,10 @@ public class LibraryTests
         Assert.Contains("08 {UIWarpContentItem}", TreeWith(app, S + "/ScrollView", "每日练习"));
 
         mark = Backend.Lines.Length;
-        app.Run("type " + Input + " ", "wait 1");                          // an empty field is ignored
+        Assert.Matches("search \n", app.Run("type " + Input + " ", "wait 1"));   // an empty field is ignored
         Assert.DoesNotContain("score/search", Sent(mark));
         app.Run("type " + Input + " xyz不存在", "wait 1.5");
-        Assert.DoesNotContain("{UIWarpContentItem}", app.Tree(S + "/ScrollView"));
+        Assert.Matches(@"ScrollView \{.*\n\s+Viewport\n\s+Content\s*$", app.Tree(S + "/ScrollView"));
         Assert.Contains("score_type=collections&page=0", Sent(mark));
     }
 

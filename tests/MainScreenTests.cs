@@ -103,4 +103,26 @@ public class MainScreenTests
         Engine.RunFor(0.1);
         Assert.Equal(new[] { 0, 1 }, got);
     }
+
+    [Fact]
+    public void An_image_loads_from_the_server_fades_in_and_is_then_served_from_memory()
+    {
+        InProcess.BootToMain();
+        var canvas = GameObject.Find("Canvas");
+        Image NewImage() { var go = new GameObject("Pic", typeof(RectTransform)); go.transform.SetParent(canvas.transform, false); return go.AddComponent<Image>(); }
+        string url = Backend.Url + "files/img/cover-test.png";
+        var first = NewImage();
+        ImageLoader.Instance.LoadImage(url, first);
+        InProcess.Assert(Engine.RunUntil(() => first.sprite != null, 10), "the picture");
+        Engine.RunFor(0.1);
+        Assert.InRange(first.color.a, 0f, 0.9f);              // fading in
+        Engine.RunFor(0.6);
+        Assert.Equal(1f, first.color.a, 2);
+        int requests = Backend.Lines.Count(l => l.Contains("cover-test.png"));
+
+        var second = NewImage();
+        ImageLoader.Instance.LoadImage(url, second);
+        Assert.Same(first.sprite, second.sprite);             // at once, from the memory cache
+        Assert.Equal(requests, Backend.Lines.Count(l => l.Contains("cover-test.png")));
+    }
 }

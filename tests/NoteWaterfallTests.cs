@@ -12,8 +12,9 @@ public class NoteWaterfallTests
     public void Blocks_tapped_in_order_sound_their_notes_and_score_and_a_tap_on_a_white_cell_ends_the_run()
     {
         using var app = new HostProcess("Piano");
-        app.WaitFor(@"\[MainUIScene\]", 20, "wait 1", "tree");
-        app.WaitFor("ShowTime \"1\"", 10, "call AIGameEntrance.enterNoteWaterfall", "tree Canvas/WhiteBlocksScene/ShowTime");
+        app.Until(@"\[MainUIScene\]", 20, "tree");
+        app.Run("call AIGameEntrance.enterNoteWaterfall");
+        app.Until("ShowTime \"1\"", 10, "tree Canvas/WhiteBlocksScene/ShowTime");       // the countdown's last second
         var log = app.Run("wait 1.1", "down " + Rows + "0/WhiteBlockNoteItem", "down " + Rows + "1/WhiteBlockNoteItem", "wait 0.1", "tree Canvas/WhiteBlocksScene/Score");
         Assert.Equal(2, log.Split("[midi] note on 60").Length - 1);     // 小星星 starts C C
         Assert.Contains("Score \"6\"", log);
@@ -43,7 +44,11 @@ public class NoteWaterfallTests
         Engine.RunFor(0.1);
         Assert.True(game.blockParent.anchoredPosition.y < y0);          // the rows fall
         Assert.Equal((0, 0), (game.scoreNum, notes.Count));
-        for (int row = 0; row < 6; row++) { Down(row); Engine.FrameAndWait(); Down(row); }   // each tapped twice
+        for (int row = 0; row < 6; row++)                               // each tapped twice, as soon as it comes in
+        {
+            InProcess.Assert(Engine.RunUntil(() => InProcess.Find(Rows + row) != null, 2), "row " + row);
+            Down(row); Engine.FrameAndWait(); Down(row);
+        }
         Engine.RunFor(0.1);
         Assert.Equal(18, game.scoreNum);
         Assert.Equal(new[] { 60, 60, 67, 67, 69, 69 }, notes.Select(l => int.Parse(l.Split(' ')[3])));

@@ -13,17 +13,18 @@ public class RhythmBallTests
     {
         using var app = new HostProcess("Piano");
         app.SignIn();
-        var list = app.WaitFor("未解锁", 15, "call AIGameEntrance.enterRhythmBall", "wait 2", "tree " + Canvas + "SelectLevelPanel");
+        app.Run("call AIGameEntrance.enterRhythmBall");
+        var list = app.Until("未解锁", 15, "tree " + Canvas + "SelectLevelPanel");
         Assert.Matches("title \"第一关 小星星\"\\n\\s+score \"最高分:0\"", list);
         Assert.Matches("title \"第二关 欢乐颂\"\\n\\s+lockmask\\n\\s+Text \"未解锁\"", list);
 
         app.Run("click " + Canvas + "SelectLevelPanel/List/Viewport/Content/00", "wait 2");
-        var over = app.WaitFor("立即复活", 10, "click " + Canvas + "GameClick", "wait 0.56", "click " + Canvas + "GameClick",
-            "wait 0.25", "click " + Canvas + "GameClick", "wait 1", "tree " + Canvas + "OverPanel");
+        app.Run("click " + Canvas + "GameClick", "wait 0.56", "click " + Canvas + "GameClick", "wait 0.25", "click " + Canvas + "GameClick");
+        var over = app.Until("立即复活", 10, "tree " + Canvas + "OverPanel");
         var score = System.Text.RegularExpressions.Regex.Match(over, "当前分数: (\\d+)").Groups[1].Value;
         Assert.Contains("复活(1)", over);                          // one revive for a non-member
 
-        var share = app.WaitFor("排名", 10, "wait 5", "tree " + Canvas + "sharePanelParent");
+        var share = app.Until("排名", 10, "tree " + Canvas + "sharePanelParent");   // after the revive's 5 s
         Assert.Contains(Backend.Lines, l => l.Contains("POST ranking/set_info"));
         Assert.Matches("Title \"得分\"\\n\\s+Text \"" + score + "\"", share);
         Assert.Matches("Title \"排名\"\\n\\s+Text \"[1-9]\\d*\"", share);

@@ -9,10 +9,19 @@ public static class Games
     public static void SignIn(this HostProcess app)
     {
         string phone = "139" + System.Random.Shared.Next(10000000, 99999999), p = "Canvas/SigninPanel/";
-        app.WaitFor(@"\[MainUIScene\]", 20, "wait 1", "tree");
+        app.Until(@"\[MainUIScene\]", 20, "tree");
         app.Run("call UtilTools.checkLoginForAction", "wait 0.5", "type " + p + "PhoneField " + phone, "click " + p + "AuthCodeButton");
         var done = app.WaitFor("LoginRequest : True", 10, "type " + p + "AuthCodeField " + Backend.SmsCode(phone), "click " + p + "OkButton");
         InProcess.Assert(done.Contains("LoginRequest : True"), "sign-in");
+    }
+
+    /// <summary>Repeats the commands (a few frames apart) until what one round printed matches; returns that round.</summary>
+    public static string Until(this HostProcess app, string pattern, double seconds, params string[] commands)
+    {
+        var end = DateTime.UtcNow.AddSeconds(seconds);
+        string got;
+        while (!System.Text.RegularExpressions.Regex.IsMatch(got = app.Run(commands), pattern) && DateTime.UtcNow < end) app.Run("wait 0.1");
+        return got;
     }
 
     /// <summary>One second of a 16-bit mono sine (silence for 0 Hz), as a file.</summary>
