@@ -50,7 +50,7 @@ public class GuZhengTests
         {
             HostInput.Down(At(i, "LeftString/LeftTouch"));
             Assert.Equal(label, At(i, "NumBG/NumText").GetComponent<Text>().text);
-            Assert.Equal(label == "4" || label == "7", At(i, "NumBG/wellText") == null || !At(i, "NumBG/wellText").activeSelf);
+            Assert.Equal(label == "4" || label == "7", !At(i, "NumBG/wellText").activeSelf);
             HostInput.Up(At(i, "LeftString/LeftTouch"));
             Assert.Equal("12356"[i].ToString(), At(i, "NumBG/NumText").GetComponent<Text>().text);
         }

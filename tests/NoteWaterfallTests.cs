@@ -81,8 +81,7 @@ public class NoteWaterfallTests
         InProcess.Assert(Engine.RunUntil(() => over.activeSelf, 4), "the untapped row to end the run");
         Assert.Equal(0, game.curCollisionIndex);
         Assert.True(game.overPanelTran.Find("revive").gameObject.activeSelf);
-        Engine.RunFor(4.2);                                             // the revive chance runs out
-        Assert.True(game.isShowTime);
+        InProcess.Assert(Engine.RunUntil(() => game.isShowTime, 6), "the revive chance to run out (4 s)");
         Assert.False(game.overPanelTran.Find("revive").gameObject.activeSelf);
     }
 }

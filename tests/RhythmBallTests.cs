@@ -95,7 +95,7 @@ public class RhythmBallTests
         var codes = scene.ruleBaseArr;
         float per = Games.Field<float>(scene, "pertime");
         var click = InProcess.Find(Canvas + "GameClick");
-        Time.timeScale = 0.25f;                                         // slow motion: frames are short next to the windows
+        Time.timeScale = 0.33f;                                         // slow motion: frames are short next to the windows
         try
         {
             HostInput.Click(click);
