@@ -138,7 +138,8 @@ namespace UnityEngine
         public static void Save()
         {
             if (s_Values == null) return;
-            File.WriteAllText(FilePath, JsonSerializer.Serialize(s_Values));
+            File.WriteAllText(FilePath + ".tmp", JsonSerializer.Serialize(s_Values));
+            File.Move(FilePath + ".tmp", FilePath, true);   // whole file at once: a reader never sees it half written
         }
         internal static void Reload() => s_Values = null;
     }
