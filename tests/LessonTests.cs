@@ -17,12 +17,12 @@ public class LessonTests
     static HostProcess Open(string app, string row, bool vip, Dictionary<string, string> env = null)
     {
         Backend.Start();
-        string phone = "137" + System.Random.Shared.Next(10000000, 99999999), p = "Canvas/SigninPanel/";
+        string phone = "137" + System.Random.Shared.Next(10000000, 99999999);
         if (vip) Assert.Contains("\"is_vip\":1", Backend.Post("test/set_vip", new Dictionary<string, string> { ["phone"] = phone }));
         var host = new HostProcess(app, null, env);
         host.WaitFor(@"\n\s+" + row + @"\b", 20, "wait 1", "tree " + List);
-        host.Run("call UtilTools.checkLoginForAction", "wait 0.5", "type " + p + "PhoneField " + phone, "click " + p + "AuthCodeButton", "wait 1");
-        host.WaitFor("LoginRequest : True", 10, "type " + p + "AuthCodeField " + Backend.SmsCode(phone), "click " + p + "OkButton");
+        host.Run("call UtilTools.checkLoginForAction", "wait 0.5");
+        host.SignInOnPanel(phone);
         host.Until("声音校准", 15, "click " + List + "/" + row, "wait 1", "tree Canvas/AudioDelayTestPanel");
         string scene = app == "Piano" ? "MusicalNotationScene" : "NumberedNotationScene";
         InProcess.Assert(host.WaitFor(scene + " isDone", 20, "click Canvas/AudioDelayTestPanel/Button").Contains(scene + " isDone"), scene);

@@ -21,9 +21,7 @@ public class LibraryTests
     static string TreeWith(HostProcess app, string path, string text, params string[] first)
     {
         app.Run(first);
-        string tree = app.Tree(path);
-        for (int i = 0; i < 50 && !tree.Contains(text); i++) tree = app.Run("wait 0.2", "tree " + path);
-        return tree;
+        return app.Until(Regex.Escape(text), 10, "tree " + path);
     }
 
     /// <summary>A finger put down on an item and lifted above the list: the list is dragged up past its end.</summary>
@@ -34,10 +32,8 @@ public class LibraryTests
 
     static void SignIn(HostProcess app, string phone)
     {
-        const string S = "Canvas/SigninPanel/";
         TreeWith(app, "Canvas/SigninPanel", "PhoneField");
-        app.Run($"type {S}PhoneField {phone}", $"click {S}AuthCodeButton", "wait 1");
-        Assert.Contains("LoginRequest : True", app.WaitFor("LoginRequest", 10, $"type {S}AuthCodeField {Backend.SmsCode(phone)}", $"click {S}OkButton"));
+        app.SignInOnPanel(phone);
         app.Run("wait 0.6");
     }
 

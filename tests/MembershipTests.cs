@@ -125,7 +125,7 @@ public class MembershipTests
             Assert.DoesNotContain("[umeng] event", success);
             Assert.DoesNotContain("PayError", success);
             Assert.Equal(new[] { true }, results);
-            Assert.True(Backend.Lines.Count(l => l == "GET me") > me);
+            Assert.True(Engine.RunUntil(() => Backend.Lines.Count(l => l == "GET me") > me, 5));   // the server logs it on its own time
         }
         finally { Engine.LogMessage -= onLog; }
     }

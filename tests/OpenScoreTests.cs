@@ -15,9 +15,7 @@ public class OpenScoreTests
         using var app = new HostProcess("Piano");
         app.WaitFor(@"\n\s+05\b", 20, "wait 1", "tree " + List);
         Assert.Contains("PhoneField", app.Run("click " + List + "/05", "wait 0.5", "tree Canvas/SigninPanel"));   // the login gate
-        app.Run("type Canvas/SigninPanel/PhoneField 13800000001", "click Canvas/SigninPanel/AuthCodeButton", "wait 1");
-        app.WaitFor("LoginRequest : True", 10,
-            "type Canvas/SigninPanel/AuthCodeField " + Backend.SmsCode("13800000001"), "click Canvas/SigninPanel/OkButton");
+        app.SignInOnPanel("13800000001");
 
         var panel = app.Run("click " + List + "/05", "wait 0.5", "tree Canvas/AudioDelayTestPanel");
         Assert.Contains("声音校准", panel);

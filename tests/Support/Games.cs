@@ -8,9 +8,16 @@ public static class Games
     /// <summary>Signs in as a new user through the app's SigninPanel (the SMS code is read from the server's log).</summary>
     public static void SignIn(this HostProcess app)
     {
-        string phone = "139" + System.Random.Shared.Next(10000000, 99999999), p = "Canvas/SigninPanel/";
         app.Until(@"\[MainUIScene\]", 20, "tree");
-        app.Run("call UtilTools.checkLoginForAction", "wait 0.5", "type " + p + "PhoneField " + phone, "click " + p + "AuthCodeButton");
+        app.Run("call UtilTools.checkLoginForAction", "wait 0.5");
+        app.SignInOnPanel("139" + System.Random.Shared.Next(10000000, 99999999));
+    }
+
+    /// <summary>Signs in through the SigninPanel that is open: the phone, the code the server "sent" to it, OK.</summary>
+    public static void SignInOnPanel(this HostProcess app, string phone)
+    {
+        const string p = "Canvas/SigninPanel/";
+        app.Run("type " + p + "PhoneField " + phone, "click " + p + "AuthCodeButton");
         var done = app.WaitFor("LoginRequest : True", 10, "type " + p + "AuthCodeField " + Backend.SmsCode(phone), "click " + p + "OkButton");
         InProcess.Assert(done.Contains("LoginRequest : True"), "sign-in");
     }
