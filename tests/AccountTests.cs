@@ -103,9 +103,8 @@ public class AccountTests
         app.WaitFor("设置成功", 10, "click " + s + "Panel2/SwitchButton", "wait 0.5", "tree Canvas/ToastPanel");
         Assert.Equal(before + 1, Backend.Lines.Count(l => l.StartsWith("POST message/is_receive")));
 
-        // the app sums the folder sizes while BestHTTP's cache is still being cleared on a worker (its comment
-        // says so): a size taken during the clear may fail, so the user taps again
-        Assert.Contains("DtaSizeText \"0.00M\"", app.Until("0.00M", 5, "click " + s + "Panel3/CleanButton", "wait 0.3", "tree " + s + "Panel3"));
+        Assert.NotEmpty(Directory.EnumerateFiles(Path.Combine(app.DataDir, "HTTPCache")));
+        Assert.Contains("DtaSizeText \"0.00M\"", app.Run("click " + s + "Panel3/CleanButton", "wait 0.3", "tree " + s + "Panel3"));
         Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(app.DataDir, "ralvebex")));
         Assert.False(Directory.Exists(Path.Combine(app.DataDir, "HTTPCache")) && Directory.EnumerateFiles(Path.Combine(app.DataDir, "HTTPCache")).Any());
 

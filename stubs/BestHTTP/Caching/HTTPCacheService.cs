@@ -13,17 +13,21 @@ namespace BestHTTP.Caching
 
         private static string CacheFolder { get { return Path.Combine(UnityEngine.Application.persistentDataPath, "HTTPCache"); } }
 
-        // Deletes every cached reply, off the calling thread.
+        // Deletes every cached reply, off the calling thread. The folder is first moved out of
+        // persistentDataPath (beside it), so no one there meets a half-deleted cache.
         public static void BeginClear()
         {
             string folder = CacheFolder;
+            string trash = Path.Combine(Path.GetDirectoryName(UnityEngine.Application.persistentDataPath), "HTTPCache-" + Guid.NewGuid().ToString("N"));
+            lock (fileLock)
+            {
+                try { if (!Directory.Exists(folder)) return; Directory.Move(folder, trash); }
+                catch (Exception e) { Console.WriteLine("[http] cache clear failed: " + e.Message); return; }
+            }
             Task.Run(() =>
             {
-                lock (fileLock)
-                {
-                    try { if (Directory.Exists(folder)) Directory.Delete(folder, true); }
-                    catch (Exception e) { Console.WriteLine("[http] cache clear failed: " + e.Message); }
-                }
+                try { Directory.Delete(trash, true); }
+                catch (Exception e) { Console.WriteLine("[http] cache clear failed: " + e.Message); }
             });
         }
 
