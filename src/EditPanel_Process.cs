@@ -108,7 +108,7 @@ public class EditPanel_Process : BasePanel
     void SaveBtnClick()
     {
 
-        if (Singleton<UserHelper>.Instance.myUserData.nickname != textField.text)
+        if (Singleton<UserHelper>.Instance.myUserData.nickname != textField.text && textField.text.Length > 0)
         {
             System.Collections.Generic.Dictionary<string, string> parameters = new System.Collections.Generic.Dictionary<string, string>();
             parameters.Add("god", Singleton<UserHelper>.Instance.UID);

@@ -77,7 +77,9 @@ public class AccountTests
         app.SignIn();
         string uid = Prefs(app)["KEY_UID"].GetString(), e = "Canvas/EditPanel/";
         app.Run(Tab, "wait 0.5", "click " + Mine + "/TopPanel", "wait 0.5");
-        Assert.Contains("您未做任何更改", app.Run("click " + e + "TitleBar/RightButton", "wait 0.3", "tree Canvas/ToastPanel"));
+        int renames = Backend.Lines.Count(l => l.StartsWith("POST user/username"));
+        Assert.Contains("您未做任何更改", app.Run("type " + e + "NamePanel/InputField ", "click " + e + "TitleBar/RightButton", "wait 1", "tree Canvas/ToastPanel"));
+        Assert.Equal(renames, Backend.Lines.Count(l => l.StartsWith("POST user/username")));   // an empty name is no change
 
         var picked = app.Run("type " + e + "NamePanel/InputField 小明", "click " + e + "IconPanel/Icon/Image", "wait 0.5");
         Assert.Matches(@"\[android\] photo picker: picked .*\.png", picked);
