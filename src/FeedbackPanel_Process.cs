@@ -67,7 +67,7 @@ public class FeedbackPanel_Process : MonoBehaviour
         else
             count--;
 
-        if (count > 0)
+        if (count > 0 || message.text.Length > 2)
             submitBtnStatusChange(true);
         else
             submitBtnStatusChange(false);
@@ -80,7 +80,7 @@ public class FeedbackPanel_Process : MonoBehaviour
         if (message.text.Length <= 500)
             size.text = message.text.Length + "/" + 500;
 
-        if (message.text.Length > 2)
+        if (message.text.Length > 2 || count > 0)
         {
             submitBtnStatusChange(true);
         }

@@ -126,10 +126,14 @@ public class AccountTests
         var empty = app.Run(Tab, "wait 0.5", "click " + Mine + "/Panel/Card3", "wait 0.5", "click " + f + "SubmitButton",
             "type " + f + "MessagePanel/InputField ab", "click " + f + "SubmitButton", "wait 0.5");
         Assert.DoesNotContain("submitBtnClick", empty);                       // the button is off for both
-        var sent = app.WaitFor("反馈成功", 10, "click " + f + "TopPanel/1", "type " + f + "MessagePanel/InputField 曲谱加载太慢了",
+        var sent = app.WaitFor("反馈成功", 10, "click " + f + "TopPanel/1", "type " + f + "MessagePanel/InputField 好",
             "click " + f + "SubmitButton", "wait 0.5", "tree Canvas/ToastPanel");
         Assert.Contains("反馈成功", sent);
-        Assert.Contains("[complaint] uid 0 [曲谱错误] 曲谱加载太慢了", Backend.Lines);
+        Assert.Contains("[complaint] uid 0 [曲谱错误] 好", Backend.Lines);         // a reason alone, though short text came after
+        app.Run("wait 2", "click " + Mine + "/Panel/Card3", "wait 0.5", "type " + f + "MessagePanel/InputField 曲谱加载太慢了",
+            "click " + f + "TopPanel/1", "click " + f + "TopPanel/1", "click " + f + "SubmitButton");
+        app.WaitFor("反馈成功", 10, "wait 0.5", "tree Canvas/ToastPanel");
+        Assert.Contains("[complaint] uid 0 [] 曲谱加载太慢了", Backend.Lines);      // the text alone, though a reason was ticked and unticked after
     }
 
     [Fact]
