@@ -130,7 +130,8 @@ public class LessonTests
     static string TwinkleInD()
     {
         const int rate = 16000;
-        double beat = 60.0 / 90, t = 4 * beat;
+        // notes sound 70 ms after their beats: the 120 ms delay the latency test reports, less the ~50 ms the device takes to hear one
+        double beat = 60.0 / 90, t = 4 * beat + 0.07;
         var samples = new short[(int)(rate * (t + 18 * beat))];
         foreach (var n in "62 62 69 69 71 71 69:2 67 67 66 66 64 64 62:2".Split(' '))
         {
