@@ -14,6 +14,14 @@ public class DialogPanel : BasePanel
 
 	public OnDialogCallback onDialogCallback;
 
+	// The OK button's place beside Cancel, put back when a two-button dialog follows a one-button one.
+	private float okButtonX;
+
+	void Awake()
+	{
+		okButtonX = okButton.gameObject.getPosition().x;
+	}
+
 	// Use this for initialization
 	void Start()
 	{
@@ -30,7 +38,7 @@ public class DialogPanel : BasePanel
 		if (parameter != null)
 		{
 			Debug.Log(parameter.Length);
-			var cancelbText = cancelbButton.gameObject.GetComponentInChildren<Text>();
+			var cancelbText = cancelbButton.gameObject.GetComponentInChildren<Text>(true);
 			var okbText = okButton.gameObject.GetComponentInChildren<Text>();
 			switch (parameter.Length)
 			{
@@ -39,6 +47,8 @@ public class DialogPanel : BasePanel
 					contentText.text = (string)parameter[1];
                     cancelbText.text = (string)parameter[2];
                     okbText.text = (string)parameter[3];
+					okButton.gameObject.setPositionX(okButtonX);
+					cancelbButton.gameObject.SetActive(true);
 					onDialogCallback = (OnDialogCallback)parameter[4];
 					break;
 				case 4:

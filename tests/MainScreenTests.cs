@@ -99,6 +99,11 @@ public class MainScreenTests
         dialog = PanelManager.Instance.ShowPanle(UIName.DialogPanel, null, "标题", "内容", "好", cb);
         Engine.RunFor(0.1);
         Assert.False(dialog.transform.Find("Box/CancelButton").gameObject.activeSelf);   // four parameters: OK only
+        dialog.GetComponent<DialogPanel>().setActiveParameter(new object[] { "标题", "内容", "取消", "确定", cb });
+        dialog.SetActive(false);
+        dialog.SetActive(true);                              // the same panel again with five: both buttons, OK back in place
+        Assert.True(dialog.transform.Find("Box/CancelButton").gameObject.activeSelf);
+        Assert.Equal(130f, ((RectTransform)dialog.transform.Find("Box/OkButton")).anchoredPosition.x);
         HostInput.Click(dialog.transform.Find("Box/OkButton").gameObject);
         Engine.RunFor(0.1);
         Assert.Equal(new[] { 0, 1 }, got);
