@@ -56,11 +56,11 @@ namespace TimeUtil
                     secs = (secsInt - hours * 3600 - mints * 60);
                     if (space)
                     {
-                        result = unitFormat(hours) + " : " + unitFormat(mints) + " : " + unitFormat(secs) + " : " + unitFormatMs(milliS);
+                        result = unitFormat(hours) + " : " + unitFormat(mints) + " : " + unitFormat(secs);
                     }
                     else
                     {
-                        result = unitFormat(hours) + ":" + unitFormat(mints) + ":" + unitFormat(secs) + ":" + unitFormatMs(milliS);
+                        result = unitFormat(hours) + ":" + unitFormat(mints) + ":" + unitFormat(secs);
                     }
                 }
             }
