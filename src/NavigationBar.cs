@@ -25,7 +25,7 @@ public class NavigationBar : MonoBehaviour {
     {
         if(nav == null)
         {
-            nav = new NavigationBar();
+            nav = new GameObject("NavigationBar").AddComponent<NavigationBar>();
         }
         return nav;
     }
@@ -44,7 +44,7 @@ public class NavigationBar : MonoBehaviour {
         // A miss loads and instantiates the prefab and caches it under panelName for later pushes.
         if (curPanel == null)
         {
-            var target =  Resources.Load("Assets/Prefab/" + panelName);
+            var target =  Resources.Load("Prefab/" + panelName);
             if(target == null)
             {
                 Debug.Log("找不到Panel");
@@ -80,7 +80,10 @@ public class NavigationBar : MonoBehaviour {
     }
     private void PopPanel()
     {
-      
+        if (count == 0)
+        {
+            return;
+        }
 
         //当前页面
         GameObject curPanel = get_panel();
@@ -88,6 +91,11 @@ public class NavigationBar : MonoBehaviour {
         DisablePanel(curPanel);
         //页面出栈
         pop_panel();
+        // Only the root panel is left, so there is nothing to go back to.
+        if (count == 1)
+        {
+            backBtn.gameObject.SetActive(false);
+        }
     }
     private void ShowPanel(GameObject panel)
     {
