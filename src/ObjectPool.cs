@@ -177,8 +177,9 @@ public class ObjectPool
     }
 
     /// <summary>
-    /// Destroys the stacked objects and every template. Objects currently handed out are left
-    /// alone, and the names stay registered, so hasPool still returns true.
+    /// Destroys the stacked objects and every template, and drops the names, so hasPool returns
+    /// false and reading gives null until createPool runs again. Objects currently handed out are
+    /// left alone.
     /// </summary>
     public void clear()
     {
@@ -193,5 +194,7 @@ public class ObjectPool
         }
 
         foreach (var item in objDict) Object.DestroyImmediate(item.Value);
+        stackDict.Clear();
+        objDict.Clear();
     }
 }
