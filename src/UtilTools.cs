@@ -563,7 +563,7 @@ public class UtilTools
         {
             Type type = obj.GetType();
             
-            var pArray = type.GetProperty(fieldName);
+            var pArray = type.GetProperty(fieldName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
             var value = pArray.GetValue(obj, null);
             int intvalue = Convert.ToInt32(value);
             result = intvalue;
@@ -590,8 +590,8 @@ public class UtilTools
         {
             Type type = obj.GetType();
 
-            object objValue = Convert.ChangeType(va, type.GetProperty(fieldName).PropertyType);
-            type.GetProperty(fieldName).SetValue(obj, va, null);
+            object objValue = Convert.ChangeType(va, type.GetProperty(fieldName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).PropertyType);
+            type.GetProperty(fieldName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(obj, objValue, null);
             result = true;
         }
         catch (Exception e)
