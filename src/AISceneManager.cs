@@ -99,7 +99,7 @@ public class AISceneManager : UnitySingleton<AISceneManager>
 	}
 	
 	public void BackScene(){
-		if (_loadedSceneStack.Count > 0 ) {
+		if (_loadedSceneStack.Count > 1 ) {
 
 			Scene currentScene = _loadedSceneStack.Pop();
 			Scene lastScene = _loadedSceneStack.Peek();
