@@ -35,6 +35,7 @@ public class JSONUtil
         if (reader == null) return null;
 
         var json = reader.ReadToEnd();
+        reader.Close();
         return json;
     }
 
