@@ -68,6 +68,7 @@ public class UnityPingTool : MonoBehaviour
                 {
                     callback(domain,ip, ping.time);
                 }
+                ping.DestroyPing();
 
                 yield break;
             }
@@ -85,6 +86,7 @@ public class UnityPingTool : MonoBehaviour
             {
                 callback(domain, ip, ping.time);
             }
+            ping.DestroyPing();
 
             yield return null;
         }
