@@ -190,6 +190,7 @@ public class ImageLoader : Singleton<ImageLoader>
             // Only local-file entries are destroyed and forgotten. Remote entries stay cached.
             if (!item.Key.StartsWith("http"))
             {
+                Object.DestroyImmediate(item.Value.texture);
                 Object.DestroyImmediate(item.Value);
                 needRemoveKey.Add(item.Key);
             }
