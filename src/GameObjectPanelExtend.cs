@@ -406,7 +406,7 @@ public static class GameObjectPanelExtend
 	public static void setBackMeshColor(this GameObject gameObj, Color color)
 	{
 		MeshFilter meshFilter = gameObj.GetComponent<MeshFilter> ();
-		int total = meshFilter.mesh.colors.Length;
+		int total = meshFilter.mesh.vertexCount;
 		Color[] newColor = new Color[total];
 		for (int i = 0; i < total; i++) {
 			newColor [i] = color;
