@@ -155,6 +155,7 @@ public class TabBar : MonoBehaviour {
 		Vector2 pos = go.getPosition ();
 		RectTransform rec = checkMark.transform as RectTransform;
 		rec.DOAnchorPos (pos, 0.3f, false);
+		checkMark.setContentSizeX (go.getContentSize ().x - tabPadding);
 		// Relies on the object names set to the tab index during layout.
 		onTabValueChange (int.Parse (go.name));
 	}
