@@ -1,7 +1,7 @@
 /*
  * Lists the ball-game levels and starts a chosen one. Each time the panel is enabled, it posts the
- * user's UID and the scene's current gameId to the ranking endpoint. It keeps the parsed reply in
- * jsonNode and fills list items from the reply's "data" array through OnInitializeItem. Clicking
+ * user's UID and the scene's current gameId to the ranking endpoint. It keeps a reply with error 0
+ * in jsonNode and fills list items from the reply's "data" array through OnInitializeItem. Clicking
  * an unlocked item copies that level's settings onto DancingBallScene.instace and downloads the
  * level's beat file; the file's local path is then passed to the scene's Init. A loading toast
  * covers both requests.
@@ -21,8 +21,8 @@ public class DancingBallSelectLevelPanel : MonoBehaviour
     public UIWarpContent warp;
 
     /// <summary>
-    /// Holds the latest ranking reply. Click handlers read it when clicked, not when bound, so a
-    /// newer reply changes what existing handlers see.
+    /// Holds the latest ranking reply with error 0. Click handlers read it when clicked, not when
+    /// bound, so a newer reply changes what existing handlers see.
     /// </summary>
     public JSONNode jsonNode;
     
@@ -46,11 +46,12 @@ public class DancingBallSelectLevelPanel : MonoBehaviour
             PanelManager.Instance.ClosePanel(UIName.ToastPanel);
             if (isSuccess)
             {
-                jsonNode = JSON.Parse(responseText);
+                JSONNode reply = JSON.Parse(responseText);
                 // Only error 0 is used. Any other reply, or a failed request, leaves the list as
                 // it was.
-                if (jsonNode["error"].AsInt == 0)
+                if (reply["error"].AsInt == 0)
                 {
+                    jsonNode = reply;
                     warp.onInitializeItem = new UIWarpContent.OnInitializeItem(OnInitializeItem);
                     //刷新之后重新初始化已显示的item
                     if (initOk)

@@ -89,6 +89,23 @@ public class RhythmBallTests
     }
 
     [Fact]
+    public void A_later_list_reply_with_an_error_keeps_the_levels_it_had_a_locked_one_locked_and_an_open_one_playable()
+    {
+        var scene = OpenLevel1();
+        int asked = Backend.Lines.Count(l => l.StartsWith("POST ranking/get_info"));
+        scene.gameId = "no-such-game";                                  // the server answers error 1004
+        HostInput.Click(scene.backBtnTrans.gameObject);                 // back to the list, which asks again
+        InProcess.Assert(Engine.RunUntil(() => Backend.Lines.Count(l => l.StartsWith("POST ranking/get_info")) > asked, 10), "the list request");
+        Engine.RunFor(0.5);
+        HostInput.Click(InProcess.Find(Canvas + "SelectLevelPanel/List/Viewport/Content/01"));   // 第二关: locked
+        Engine.RunFor(0.5);
+        Assert.True(scene.selectLevelPanel.activeSelf);
+        Assert.Equal(("no-such-game", "第一关 小星星"), (scene.gameId, scene.gameName));
+        HostInput.Click(InProcess.Find(Canvas + "SelectLevelPanel/List/Viewport/Content/00"));   // 第一关 starts again
+        InProcess.Assert(Engine.RunUntil(() => !scene.selectLevelPanel.activeSelf, 10), "level 1 again");
+    }
+
+    [Fact]
     public void Taps_grade_by_distance_from_the_brick_centre_and_score_10_6_or_4_and_a_swerve_off_the_road_fails()
     {
         var scene = OpenLevel1();
