@@ -653,6 +653,8 @@ public class DancingBallScene : MonoBehaviour
 		this.moveSpeed = (float)totalBrickNum / musicScoreRender.totalTime;
 		if (moveSpeed >= 4) {
 			timeScaleN = (4 / moveSpeed)*0.8f;
+		} else {
+			timeScaleN = 1;
 		}
 		this.realSpeed = this.moveSpeed;
 		pertime = 1f / this.moveSpeed;

@@ -43,7 +43,7 @@ public class RhythmBallTests
     }
 
     [Fact]
-    public void The_road_turns_only_where_a_note_starts_zigzags_keeps_no_turn_after_a_jump_and_no_step_on_water()
+    public void The_road_turns_only_where_a_note_starts_zigzags_keeps_no_turn_after_a_jump_and_no_step_on_water_and_a_slow_song_keeps_its_speed()
     {
         var scene = OpenLevel1();
         var score = Path.Combine(Backend.RepoRoot, "stubs", "server", "scores", "guzheng_evening.ralvebex");
@@ -86,6 +86,13 @@ public class RhythmBallTests
         Assert.Contains(4, roads[0]);
         Assert.DoesNotContain(4, roads[2]);
         Assert.Equal(roads[0].Length, roads[2].Length);
+
+        var fast = Path.Combine(Directory.CreateTempSubdirectory("score-").FullName, "fast.ralvebex");   // 6.7 bricks a second
+        File.WriteAllText(fast, File.ReadAllText(Path.Combine(Path.GetDirectoryName(score), "piano_twinkle.ralvebex")).Replace("tempo 100", "tempo 200"));
+        scene.Init(fast);
+        Assert.Equal(0.48f, Games.Field<float>(scene, "timeScaleN"), 2);      // (4 / 6.67) x 0.8
+        scene.Init(score);                                              // 2.2 bricks a second: no slowing down
+        Assert.Equal(1f, Games.Field<float>(scene, "timeScaleN"));
     }
 
     [Fact]
