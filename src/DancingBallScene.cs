@@ -1501,8 +1501,8 @@ public class DancingBallScene : MonoBehaviour
 			if (this.nextBrick.roadType == 4) {
 				this.currentBrick = this.nextBrick;
 			}
-			if ((this.nextBrick.index + 1) < this.allBrick.Count) {
-				this.nextBrick = this.allBrick [this.nextBrick.index + 1];
+			if ((this.currentBrick.index + 1) < this.allBrick.Count) {
+				this.nextBrick = this.allBrick [this.currentBrick.index + 1];
 			} else {
 				this.nextBrick = null;
 			}

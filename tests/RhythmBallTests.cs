@@ -162,6 +162,7 @@ public class RhythmBallTests
         Engine.RunFor(0.2);
         Assert.Equal("3", InProcess.Find(Canvas + "CountTimePanel/Text").GetComponent<Text>().text);
         Assert.Equal(fellAt, scene.currentBrick.index);
+        Assert.Equal(fellAt + 1, Games.Field<DancingBallScene.Brick>(scene, "nextBrick").index);   // a tap acts on the brick after it
         InProcess.Assert(Engine.RunUntil(() => scene.moveType == 1, 6), "the countdown");
         InProcess.Assert(Engine.RunUntil(() => scene.moveType == 2, 10), "the second fall");
         Engine.RunFor(0.3);
