@@ -1,4 +1,4 @@
-// Issue: rhythm-ball game — level list, road from the score, graded taps, fails and revive, ranking upload.
+// Issue: rhythm-ball game — level list, road from the score, graded taps, fails and revive, restart, ranking upload.
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -168,5 +168,11 @@ public class RhythmBallTests
         Engine.RunFor(0.3);
         Assert.False(scene.overPanel.activeSelf);                       // no revive offered: straight to the result
         InProcess.Assert(Engine.RunUntil(() => InProcess.Find(Canvas + "sharePanelParent/GameSharePanel") != null, 10), "result");
+
+        HostInput.Click(InProcess.Find(Canvas + "sharePanelParent/GameSharePanel/Panel/Bottom/Again"));   // a new run at the base speed
+        InProcess.Assert(Engine.RunUntil(() => scene.moveType == 0, 5), "the restart");
+        HostInput.Click(InProcess.Find(Canvas + "GameClick"));
+        InProcess.Assert(Engine.RunUntil(() => scene.currentBrick != null && scene.currentBrick.index >= 1, 5), "the second brick");
+        Assert.Equal(Games.Field<float>(scene, "timeScaleN"), Games.Field<float>(scene, "currentTimeScaleN"));
     }
 }
