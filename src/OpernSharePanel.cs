@@ -132,7 +132,7 @@ public class OpernSharePanel : MonoBehaviour {
         }
 
         Dictionary<string, string> pars = new Dictionary<string, string>();
-        pars["score_id "] = scoreId;
+        pars["score_id"] = scoreId;
         pars["score"] = Math.Floor(gameScore.curTotalScore).ToString();
         if (!ApplicationData.Instance.appleInReview) {
             APIRequest.Create().Send(HTTPMethods.Post, "ranking/scores/", pars, (request, success, text) => {

@@ -348,7 +348,7 @@ Api("POST", "payment/create", r =>
 // ---- rankings -------------------------------------------------------------------------------------------------------
 Api("POST", "ranking/scores", r =>
 {
-    string id = r.Get("score_id ") is { Length: > 0 } k ? k.Trim() : r.Get("score_id").Trim();   // the app sends "score_id " (sic)
+    string id = r.Get("score_id").Trim();
     if (Find("scores", id) == null) throw new ApiError(1004, "曲谱不存在");
     var board = st.Board("score:" + id);
     int mine = board[r.User!.Uid] = Math.Max(board.GetValueOrDefault(r.User.Uid), Math.Max(0, r.Int("score")));
