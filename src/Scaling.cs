@@ -90,19 +90,20 @@ public class Scaling : MonoBehaviour, IPointerDownHandler, IDragHandler
     {
         mouseUp = eventData.position.x;
         offset = mouseUp - mouseDown;   //计算鼠标拖的值
+        mouseDown = mouseUp;
         float width = canvasl.x / magnification.value;
         Vector2 pos = harpsichord.sizeDelta;
-        harpsichord.anchoredPosition = new Vector2(canvasl.x - pos.x*SizeScrollbar.value - offset, harpsichord.anchoredPosition.y);
+        harpsichord.anchoredPosition = new Vector2(- pos.x*SizeScrollbar.value - offset, harpsichord.anchoredPosition.y);
         if (harpsichord.anchoredPosition.x >= 0)
         {
             harpsichord.anchoredPosition = new Vector2(0, harpsichord.anchoredPosition.y);
         }
-        float posXScale = (0-harpsichord.anchoredPosition.x)/(width*52);
-        SizeScrollbar.value = posXScale;
-        centre.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(posXScale * notsize, centre.transform.GetComponent<RectTransform>().anchoredPosition.y);
         if (pos.x + harpsichord.anchoredPosition.x <= canvasl.x)
         {
             harpsichord.anchoredPosition = new Vector2(canvasl.x - pos.x,harpsichord.anchoredPosition.y);
         }
+        float posXScale = (0-harpsichord.anchoredPosition.x)/(width*52);
+        SizeScrollbar.value = posXScale;
+        centre.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(posXScale * notsize, centre.transform.GetComponent<RectTransform>().anchoredPosition.y);
     }
 }

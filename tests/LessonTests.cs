@@ -1,9 +1,10 @@
 // Issues: piano lesson (staff notation) and guzheng lesson (numbered notation) — render, listen, the VIP gate and
-// lock, play with key presses / the microphone, scoring, the result panel; the judging, scoring and slicing rules.
+// lock, play with key presses / the microphone, the key range bar, scoring, the result panel; the judging, scoring and slicing rules.
 using System.Diagnostics;
 using System.Text.RegularExpressions;
 using GameScoreSpace;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 using ZenriRen;
 
@@ -96,6 +97,27 @@ public class LessonTests
         Assert.Matches(@"scoreText\n\s+Text ""[1-9]\d*""", panel);
         Assert.Matches(@"Score\n\s+Text ""[1-9]\d*""", app.Tree(S));
         Assert.Contains(Backend.Lines, l => l.StartsWith("POST ranking/scores"));
+    }
+
+    [Fact]
+    public void Dragging_the_key_range_bar_scrolls_the_zoomed_keyboard_by_the_drag()
+    {
+        InProcess.BootToMain();
+        AIGameEntrance.enterMusicNotation(Path.Combine(AppContext.BaseDirectory, "scores", "piano_twinkle.ralvebex"),
+            SimpleJSON.JSON.Parse("{\"_id\":\"5c2a00000000000000000005\",\"name\":\"t\",\"is_vip\":0}"));
+        InProcess.Assert(Engine.RunUntil(() => InProcess.Find(S + "/TopBar") != null, 20), "the lesson");
+        Engine.RunFor(0.5);
+        foreach (var b in new[] { "/TopBar/Buttons/KeyboardButton/Button", "/PlayModePanel/Toggle1", "/PlayModePanel/OKButton" })
+        { HostInput.Click(InProcess.Find(S + b)); Engine.RunFor(0.3); }
+        var keys = (RectTransform)InProcess.Find(S + "/VirtualKeyboard/Harpsichord").transform;
+        InProcess.Find(S + "/VirtualKeyboard/NoticeBoard/Magnification").GetComponent<UnityEngine.UI.Slider>().value = 26;   // 26 keys: twice the screen
+        var bar = InProcess.Find(S + "/VirtualKeyboard/NoticeBoard/Harpsichords");
+        HostInput.Down(bar);
+        HostInput.Drag(new Vector2(100, 0));
+        Assert.Equal(-100, keys.anchoredPosition.x, 1);
+        HostInput.Drag(new Vector2(100, 0));
+        Assert.Equal(-200, keys.anchoredPosition.x, 1);
+        HostInput.Up(bar);
     }
 
     [Fact]
