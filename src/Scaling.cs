@@ -60,15 +60,15 @@ public class Scaling : MonoBehaviour, IPointerDownHandler, IDragHandler
 
         centre.transform.GetComponent<RectTransform>().sizeDelta = new Vector2(canvasl.x / harpsichord.sizeDelta.x * notsize, centre.transform.GetComponent<RectTransform>().sizeDelta.y);
 
-        float posXScale = (0 - harpsichord.anchoredPosition.x) / (width*52);
-
-        SizeScrollbar.value = posXScale;
-        centre.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(posXScale * notsize, centre.transform.GetComponent<RectTransform>().anchoredPosition.y);
-        
         if(harpsichord.sizeDelta.x+harpsichord.anchoredPosition.x <= canvasl.x)
         {
             harpsichord.anchoredPosition = new Vector2(canvasl.x-harpsichord.sizeDelta.x,harpsichord.anchoredPosition.y);
         }
+
+        float posXScale = (0 - harpsichord.anchoredPosition.x) / (width*52);
+
+        SizeScrollbar.value = posXScale;
+        centre.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(posXScale * notsize, centre.transform.GetComponent<RectTransform>().anchoredPosition.y);
 
         if (magnification.value == magnification.maxValue)
         {
