@@ -35,10 +35,11 @@ public class WhiteBlockObjectPool : MonoBehaviour
     {
         GameObject whblObj;
         // With an empty pool a new copy of obj is returned. Otherwise the front object is
-        // reactivated and removed. Neither path changes the object's parent.
+        // reactivated and removed. Either way it is placed under parentTrans with a reset transform.
         if (objPool.Count == 0)
         {
             whblObj = Instantiate(obj);
+            SetObjectParent(whblObj, parentTrans);
             return whblObj;
         }
         else
@@ -46,6 +47,7 @@ public class WhiteBlockObjectPool : MonoBehaviour
             whblObj = objPool[0];
             whblObj.SetActive(true);
             objPool.RemoveAt(0);
+            SetObjectParent(whblObj, parentTrans);
             return whblObj;
         }
     }
