@@ -333,7 +333,7 @@ public class GuZhengManager : MonoBehaviour
 
                 stringWidthSpace = 1;
                 leftStringWidth = 238;
-                leftStringObjR.sizeDelta = new Vector2(leftStringWidth - (i - 10) * stringWidthSpace, 13f);
+                leftStringObjR.sizeDelta = new Vector2(leftStringWidth + (i - 10) * stringWidthSpace, 13f);
                 leftStringObjR.anchoredPosition = new Vector2(111 + (i - 10) * 15, 1);
                 rightStringObjR.sizeDelta = new Vector2(imageObjR.rect.width - (leftStringWidth + (i - 10) * stringWidthSpace) - (111 + (i - 10) * 15) - 22, 13f);
                 rightStringObjR.anchoredPosition = new Vector2(-22, 1);
@@ -349,7 +349,7 @@ public class GuZhengManager : MonoBehaviour
                 leftStringWidth = 253;
                 leftStringObjR.sizeDelta = new Vector2(leftStringWidth + (i - 15) * stringWidthSpace, 13f);
                 leftStringObjR.anchoredPosition = new Vector2(173 + (i - 15) * 5, -5);
-                rightStringObjR.sizeDelta = new Vector2(imageObjR.rect.width - (leftStringWidth + (i - 15) * stringWidthSpace) - (173 + (i - 15) * 7) - 22, 13f);
+                rightStringObjR.sizeDelta = new Vector2(imageObjR.rect.width - (leftStringWidth + (i - 15) * stringWidthSpace) - (173 + (i - 15) * 5) - 22, 13f);
                 rightStringObjR.anchoredPosition = new Vector2(-22, -5);
                 rightHeadR.anchoredPosition = new Vector2(-14, -8.5f);
                 leftHeadR.anchoredPosition = new Vector2(161 + (i - 15) * 5, (-8.5f));
