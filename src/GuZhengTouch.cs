@@ -27,6 +27,7 @@ public class GuZhengTouch : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
     private void Update()
     {
         bool getTouchDynamic = isSetDynamic && Input.touchPressureSupported && Input.touchCount > 0;
+        if (getTouchDynamic) SetDynamic();
         if (isDown)
         {
             DownPlayMIDI();
