@@ -93,6 +93,7 @@ public class GameSharePanel : BasePanel {
         againBtn.gameObject.SetActive(true);
         shareBtn.gameObject.SetActive(true);
         byte[] bytes = tex.EncodeToPNG();
+        Destroy(tex);
         File.WriteAllBytes(savePath, bytes);
         NativeBridgeHelper.share(savePath, string.Empty, string.Empty);
     }

@@ -177,6 +177,7 @@ public class OpernSharePanel : MonoBehaviour {
         string savePath = Application.persistentDataPath + "/share.png";
         Texture2D mainCapture = UtilTools.CaptureCamera(Camera.main, new Rect(0, 0, Screen.width, Screen.height));
         byte[] tmpBytes = mainCapture.EncodeToPNG();
+        Destroy(mainCapture);
         System.IO.File.WriteAllBytes(savePath, tmpBytes);
         if (!ApplicationData.Instance.appleInReview) {
             resultNodeObj.setContentSizeX(655);
