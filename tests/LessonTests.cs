@@ -230,7 +230,8 @@ public class LessonTests
     {
         ZenriRen.ZenriRen.newRalvebexRender();
         var info = new RenderInfor { spaceHeight = 16, baseNoteWidth = 48 };
-        var ms = ZenriRen.ZenriRen.parse(Path.Combine(AppContext.BaseDirectory, "scores", "piano_twinkle.ralvebex"), 1, -1, 0, info, 0);
+        var file = Path.Combine(AppContext.BaseDirectory, "scores", "piano_twinkle.ralvebex");
+        var ms = ZenriRen.ZenriRen.parse(file, 1, -1, 0, info, 0);
         var sliced = ZenriRen.ZenriRen.sliceMusicScoreRender(ms, 1, 2, 3);      // measures 2-3 of 4
         var track = sliced.trackRenderArr[0];
         Assert.Equal(3, track.measureRenderArr.Length);
@@ -241,6 +242,8 @@ public class LessonTests
         Assert.Equal(head.measureOffsetWidth + head.measureWidth, track.measureRenderArr[1].measureOffsetWidth, 1);
         Assert.Equal(4.8f, ZenriRen.ZenriRen.slicedOffsetTime, 2);
         Assert.Equal(7.2f, sliced.totalTime, 2);
+        var bare = ZenriRen.ZenriRen.sliceMusicScoreRender(ZenriRen.ZenriRen.parse(file, 0, -1, 0, info, 0), 0, 2, 3).trackRenderArr[0];
+        Assert.Equal(new[] { 0, 0, 0, 1, 1, 1, 1 }, bare.beatRenderArr.Select(b => b.measureRenderIndex));   // no lead-in: from measure 0
         ZenriRen.ZenriRen.ralvebex_free();
     }
 }

@@ -599,7 +599,7 @@ namespace ZenriRen {
 			int headLen = headBeatRenderArr.Length;
 			float headBeatOffset = 0.0f;
 			float headBeatOffsetWidth = 0.0f;
-			int headMeasureIndex = 0;
+			int headMeasureIndex = -1;
 			if (headLen > 0) {
 				BeatRender headBeatRender = headBeatRenderArr[headLen - 1];
 				headBeatOffset = headBeatRender.beatOffsetTime + headBeatRender.beatTime;
