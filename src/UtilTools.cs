@@ -85,8 +85,7 @@ public class UtilTools
                     }
                     else
                     {
-                        result = false;
-                        break;
+                        return false;
                     }
 
                 }

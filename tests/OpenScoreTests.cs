@@ -127,6 +127,9 @@ public class OpenScoreTests
         Assert.Equal((6, 2, 1), Read(tied.noteRenderArr[0]));
         Assert.Equal((1, 1, 1), ((int)tied.noteRenderArr[0].isDesc, (int)tied.noteRenderArr[0].isTied, (int)tied._isTie));
         Assert.Equal(0, right.beatRenderArr[8].noteRenderArr[0].isTied);
+        Assert.True(UtilTools.isTieBeatRender(tied, right.beatRenderArr[6]));
+        var held = new BeatRender { length = 2, noteRenderArr = new[] { Fret(1, 5), Fret(2, 3) } };
+        Assert.False(UtilTools.isTieBeatRender(new BeatRender { noteRenderArr = new[] { Fret(1, 7), Fret(2, 3) } }, held));   // string 1 moved on
 
         var m1 = right.measureRenderArr[1];
         Assert.Equal(new[] { 4, 4, 2, 2 }, m1.gameValueArr1);
@@ -151,4 +154,5 @@ public class OpenScoreTests
     }
 
     static (int position, int digit, int octave) Read(NoteRender n) => (n.positionIndex, n.numbered, n.octave);
+    static NoteRender Fret(byte str, byte fret) => new NoteRender { index = str, fret = fret, isTied = 1 };
 }
