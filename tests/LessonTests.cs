@@ -177,6 +177,10 @@ public class LessonTests
     {
         Assert.Equal(new[] { 5, 5, 4, 1, 0 }, new[] { (1, 3), (1, -3), (1, 4), (1, -4), (0, 0) }
             .Select(x => AudioProcess.AudioProcess.getNewStatus(x.Item1, x.Item2)));   // 20 ms units
+        Assert.Equal(new[] { MyDll.PitchUtil.getFreNew(62), MyDll.PitchUtil.getFreNew(69) },
+            OpaqueAudioSFFT.AudioSFFT.convertPitchArrToFreArr(new[] { 69, 62, 69, 69 }));   // one note on three strings: heard once
+        Assert.Equal(new[] { MyDll.PitchUtil.getFreNew(50) },
+            OpaqueAudioSFFT.AudioSFFT.convertSoundArrToFreArr(new byte[] { 50, 45, 40 }, new[] { 1, 0, 2, 5, 3, 10 }));
         InProcess.BootToMain();
         var layer = new GameObject("Layer", typeof(RectTransform)).AddComponent<MusicalNotationLayer>();
         layer.initData(Path.Combine(AppContext.BaseDirectory, "scores", "piano_twinkle.ralvebex"));

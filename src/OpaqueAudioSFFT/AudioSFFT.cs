@@ -57,10 +57,12 @@ namespace OpaqueAudioSFFT
 					if (Math.Abs (currFre - tmpFre) < 1) {
 						//같은 주파수인 경우
 						delList.Add(currFre);
+						break;
 					}
 					if (Math.Abs (currFre / tmpFre - 2) < 0.01 || Math.Abs (currFre / tmpFre - 4) < 0.01) {
 						//배음인 경우 원래 음과 연관이 있으므로 추가
 						delList.Add (currFre);
+						break;
 					}
 				}
 			}
@@ -103,10 +105,12 @@ namespace OpaqueAudioSFFT
 					if (Math.Abs (currFre - tmpFre) < 1) {
 						//같은 주파수인 경우
 						delList.Add(currFre);
+						break;
 					}
 					if (Math.Abs (currFre / tmpFre - 2) < 0.01 || Math.Abs (currFre / tmpFre - 4) < 0.01) {
 						//배음인 경우 원래 음과 연관이 있으므로 추가
 						delList.Add (currFre);
+						break;
 					}
 				}
 			}
