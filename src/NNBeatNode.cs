@@ -101,7 +101,7 @@ public class NNBeatNode : CCNode {
         this.gameObject.addChild(noteNumNode);
 
         if (noteRender.isAsc != 0 || noteRender.isDesc != 0 || noteRender.isReset != 0) {
-            Sprite accidentalSprite = this.beatRender.isAsc != 0 ? this.spriteSet.sharp : this.spriteSet.b;
+            Sprite accidentalSprite = noteRender.isAsc != 0 ? this.spriteSet.sharp : this.spriteSet.b;
             if (noteRender.isReset == 1) {
                 accidentalSprite = this.spriteSet.reset;
             }

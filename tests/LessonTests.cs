@@ -148,6 +148,22 @@ public class LessonTests
         Assert.Matches(@"scoreText\n\s+Text ""[1-9]\d*""", panel);
     }
 
+    [Fact]
+    public void Numbered_notation_signs_each_note_of_a_chord_by_its_own_accidental()
+    {
+        var file = Path.Combine(Directory.CreateTempSubdirectory("score-").FullName, "t.ralvebex");
+        File.WriteAllText(file, "ralvebex-text 1\ntrack Melody\n| 61+64:4 63:4 r:2\n");   // C#4 under E4, D#4
+        InProcess.BootToMain("Guzheng");
+        var layer = new GameObject("Layer", typeof(RectTransform)).AddComponent<NumberedNotationLayer>();
+        ((RectTransform)layer.transform).sizeDelta = new Vector2(1334, 600);                  // a phone's width in view
+        layer.initData(file, "");
+        Engine.RunFor(0.2);
+        Assert.Equal(new[] { "sharp", "sharp" }, layer.GetComponentsInChildren<MyUI.UISkewImage>()
+            .Select(i => i.sprite?.name).Where(n => n is "sharp" or "b" or "reset"));
+        UnityEngine.Object.Destroy(layer.gameObject);
+        Engine.RunFor(0.1);
+    }
+
     /// <summary>The melody of guzheng_twinkle_d as sung into the microphone: 90 bpm after one lead-in measure.</summary>
     static string TwinkleInD()
     {
