@@ -661,7 +661,7 @@ public class TunerPanel : MonoBehaviour
         successCircleRectTransform.DORotate(new Vector3(0, 0, -360), 0.8f, RotateMode.LocalAxisAdd).SetLoops(-1, LoopType.Restart).SetAutoKill();
         canvasGroup.DOFade(0f, 0.3f).SetDelay(1.8f).OnComplete(() =>
         {
-            successCircleRectTransform.DOComplete();
+            successCircleRectTransform.DOKill();
             successAnimObj.SetActive(false);
             isShowSuccessAnim = false;
             isShowMatch = false;

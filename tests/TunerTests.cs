@@ -92,5 +92,7 @@ public class TunerTests
         Assert.True(InProcess.Find(Panel + "ScrollView/Viewport/Content/13/SuccessMark").activeSelf);
         Engine.RunFor(1);
         Assert.Equal("", Selected);                                     // auto mode lets go of the string
+        Engine.RunFor(1.5);                                              // the success animation is over
+        Assert.Equal(0, DG.Tweening.DOTween.Kill(tuner.successCircleObj.transform));   // its endless spin went with it
     }
 }
