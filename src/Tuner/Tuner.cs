@@ -35,6 +35,7 @@ namespace Tuner
             Tuner_Internal.RecognizeData record;
             record = new Tuner_Internal.RecognizeData();
 
+            System.Runtime.InteropServices.Marshal.FreeHGlobal(_soundArr);
             //获得处理后的数据（未归一化）
             _soundArr = PtrConvert.PtrConvert.unConvertArr<float>(recData.data, false);
 
@@ -43,6 +44,8 @@ namespace Tuner
             record.data = _soundArr;
 
             PtrConvert.PtrConvert.StructureToPtr<Tuner_Internal.RecognizeData>(record, recDatas, false);
+            System.Runtime.InteropServices.Marshal.FreeHGlobal(_soundArr);
+            System.Runtime.InteropServices.Marshal.FreeHGlobal(recDatas);
             return _toneData;
         }
     }
