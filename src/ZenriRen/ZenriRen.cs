@@ -1848,7 +1848,7 @@ namespace ZenriRen {
 			
 			parseInfor = convertParseInfor(nativityRes.parseInfor);
 			alterSplitPointArr = PtrConvert.PtrConvert.convertGenericArr<RALVEBEXPoint,RALVEBEXPoint> (nativityRes.alterSplitPointArr, (numerator - 1));
-			borderSplitPointArr = PtrConvert.PtrConvert.convertGenericArr<RALVEBEXPoint,RALVEBEXPoint> (nativityRes.alterSplitPointArr, 2);
+			borderSplitPointArr = PtrConvert.PtrConvert.convertGenericArr<RALVEBEXPoint,RALVEBEXPoint> (nativityRes.borderSplitPointArr, 2);
 			
 			res.numerator = numerator;
 			res.denominator = denominator;
