@@ -160,6 +160,7 @@ namespace AudioProcess
             length = tuneArr.Length;
             tuneArrPtr = PtrConvert.PtrConvert.unConvertArr<int>(tuneArr, false);
             AudioProcess_Internal.audioProcess_setChordInfor(audioProcessPtr, tuneArrPtr, length, capo, key);
+            Marshal.FreeHGlobal(tuneArrPtr);
             Debug.Log($"_________AudioProcess_______ audioProcess_setChordInfor");
         }
 

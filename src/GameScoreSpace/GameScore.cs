@@ -86,6 +86,7 @@ namespace GameScoreSpace
 				arr1 [i] = PtrConvert.PtrConvert.convertGenericArr<float, float> (arr1Ptr, 2, null);
 				Marshal.FreeHGlobal (arr1Ptr);
 			}
+			Marshal.FreeHGlobal (arrPtr);
 			Debug.Log (arr1);
 		}
 

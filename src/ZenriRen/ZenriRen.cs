@@ -66,6 +66,8 @@ namespace ZenriRen {
 			Marshal.FreeHGlobal(pFileName);
 			Marshal.FreeHGlobal(headNumPtr);
 			Marshal.FreeHGlobal(infor);
+			Marshal.FreeHGlobal(isGamePtr);
+			Marshal.FreeHGlobal(gameIndexPtr);
 			
 			Console.WriteLine("msRender is {0}", res.ToString());
 			
@@ -149,6 +151,8 @@ namespace ZenriRen {
 				}
 				IntPtr renderPtr = ZenriRen_Internal.ralvebexRender_calMeasureRenderForCelfKey (
 						ralvebexRenderPtr, trackIndex, celf, key, detOctave, indexArrPtr, indexLengthPtr);
+				Marshal.FreeHGlobal (indexArrPtr);
+				Marshal.FreeHGlobal (indexLengthPtr);
 				MusicScoreRender res = ZenriRen.convertMusicScoreRender (renderPtr);
 				return res;
 			} else {
