@@ -687,7 +687,7 @@ public class MNBeatNode : CCNode {
 				if (noteRenderArr [i].slide != 0) {
 					int slideType = noteRenderArr [i].slide;
 					int positionIndex = noteRenderArr [i].positionIndex;
-					int toPositionIndex = 0;
+					int toPositionIndex = int.MinValue;
 
 					if (slideType > 2) {
 						this._drawSlide (slideType, positionIndex, toPositionIndex);
@@ -704,7 +704,7 @@ public class MNBeatNode : CCNode {
 								}
 							}
 						}
-						if (toPositionIndex != 0) {
+						if (toPositionIndex != int.MinValue) {
 							this._drawSlide (slideType, positionIndex, toPositionIndex);
 						}
 					}
