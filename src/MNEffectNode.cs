@@ -168,7 +168,7 @@ public class MNEffectNode : CCNode
             gameObject.addChild(node8va);
 
             // 绘制延音线
-            if (_octaveAbRender.width != 0)
+            if (_octaveAbRender.width != 0 && _octaveAbRender.width - spriteOriginWidth + headWidth > 0)
             {
                 // 绘制延长线的长度，处去原始的的精灵头部，减掉头部
                 float extendLineWidth = _octaveAbRender.width - spriteOriginWidth + headWidth;
@@ -301,7 +301,7 @@ public class MNEffectNode : CCNode
             gameObject.addChild(node);
 
             // 绘制颤音线
-            if (_trillRender.width != 0)
+            if (_trillRender.width != 0 && _trillRender.width - spriteOriginWidth + headWidth > 0)
             {
                 // 绘制颤音线的长度，减掉头部 x2， 抖音的头部
                 float trillLineWidth = _trillRender.width - spriteOriginWidth + headWidth;
