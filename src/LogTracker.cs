@@ -36,7 +36,7 @@ public class LogTracker
         param += "&Version=" + WWW.EscapeURL(Application.version);
 
         //拼凑url
-        var url = "http://" + project + "." + serviceAddr + "/logstores/" + logstore + "/track?APIVersion=0.6.0" + param;
+        var url = "https://" + project + "." + serviceAddr + "/logstores/" + logstore + "/track?APIVersion=0.6.0" + param;
         sendRequest(url);
     }
 

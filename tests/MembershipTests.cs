@@ -30,7 +30,7 @@ public class MembershipTests
         Assert.Contains(Backend.Lines, l => Regex.IsMatch(l, @"^\[pay\] order \d+ uid " + uid + " 年度会员 19800 fen via alipay: unpaid"));
         Assert.Matches(@"\[android\] payment sheet for \{.*""amount"":19800.*\}: not paid", paid);
         Assert.Contains("[umeng] event pay-503 5c2d00000000000000000002-" + uid, paid);
-        Assert.Matches(@"\[http\] not sent \(host is not this machine\): Get http://\S+Type=PayError", paid);   // LogTracker
+        Assert.Matches(@"\[http\] not sent \(host is not this machine\): Get https://\S+Type=PayError", paid);   // LogTracker
 
         var mine = app.WaitFor("开通会员", 10, "click Canvas/PayPanel/TitleBar/BackButton", "wait 1", "tree " + Mine + "/TopPanel");
         Assert.DoesNotContain("VipPanel", mine);
