@@ -88,7 +88,7 @@ public class SigninPanel_Process : BasePanel
     {
         Debug.Log("LoginRequest : " + isSuccess);           
         PanelManager.Instance.ClosePanel(UIName.ToastPanel);
-        JSONNode N = JSON.Parse(responseText);
+        JSONNode N = isSuccess ? JSON.Parse(responseText) : null;
         if (isSuccess && (int)N["error"] == 0){            
           JSONNode e = N["data"];  
           UserData userData = Singleton<UserHelper>.Instance.myUserData;  
@@ -116,7 +116,7 @@ public class SigninPanel_Process : BasePanel
             }
         }else
         {                        
-          string msg = (string)N["msg"];
+          string msg = isSuccess ? (string)N["msg"] : "网络错误";
           PanelManager.Instance.ShowPanleWithAnim(UIName.ToastPanel, null, new object[] { 0,msg});
         }
     }

@@ -27,6 +27,13 @@ public class AccountTests
             "click " + In + "AuthCodeButton", "wait 0.5", "tree Canvas/SigninPanel");
         Assert.Contains("TopErrorText \"请输入正确的手机号\"", form);
         Assert.DoesNotContain("AuthCodeRequest", form);                       // the button stays off
+        Backend.Stop();
+        try
+        {
+            app.WaitFor("LoginRequest : False", 15, "type " + In + "PhoneField " + phone, "type " + In + "AuthCodeField 123456", "click " + In + "OkButton");
+            Assert.Contains("网络错误", app.Run("wait 0.3", "tree Canvas/ToastPanel"));   // a failed sign-in says so
+        }
+        finally { Backend.Start(); }
         app.WaitFor("AuthCodeRequest : True", 15, "type " + In + "PhoneField " + phone, "click " + In + "AuthCodeButton");
         Assert.Matches(@"AuthCodeButton\n\s+Text ""\(\d+\)""", app.Run("wait 1.2", "tree Canvas/SigninPanel"));   // the countdown
         string code = Backend.SmsCode(phone), wrong = code == "111111" ? "222222" : "111111";
