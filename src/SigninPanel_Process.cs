@@ -166,8 +166,8 @@ public class SigninPanel_Process : BasePanel
         if (isPhoneNumber())
         {
             topError.SetActive(false);
-            authCodeBtn.interactable = true;
-            authCodeColor(1);
+            authCodeBtn.interactable = !IsInvoking("CountDown");
+            authCodeColor(authCodeBtn.interactable ? 1 : 0);
         }
         else {
             authCodeBtn.interactable = false;

@@ -36,6 +36,7 @@ public class AccountTests
         finally { Backend.Start(); }
         app.WaitFor("AuthCodeRequest : True", 15, "type " + In + "PhoneField " + phone, "click " + In + "AuthCodeButton");
         Assert.Matches(@"AuthCodeButton\n\s+Text ""\(\d+\)""", app.Run("wait 1.2", "tree Canvas/SigninPanel"));   // the countdown
+        Assert.DoesNotContain("AuthCodeRequest", app.Run("type " + In + "PhoneField " + phone, "click " + In + "AuthCodeButton", "wait 1"));   // no second code meanwhile
         string code = Backend.SmsCode(phone), wrong = code == "111111" ? "222222" : "111111";
 
         var shortCode = app.Run("type " + In + "AuthCodeField 123", "click " + In + "OkButton", "wait 0.3", "tree Canvas/SigninPanel");
