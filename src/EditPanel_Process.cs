@@ -108,7 +108,7 @@ public class EditPanel_Process : BasePanel
     void SaveBtnClick()
     {
 
-        if (Singleton<UserHelper>.Instance.myUserData.nickname != textField.text && textField.text.Length > 0)
+        if (Singleton<UserHelper>.Instance.myUserData.nickname != textField.text && nickNameRegex.IsMatch(textField.text))
         {
             System.Collections.Generic.Dictionary<string, string> parameters = new System.Collections.Generic.Dictionary<string, string>();
             parameters.Add("god", Singleton<UserHelper>.Instance.UID);
@@ -132,7 +132,7 @@ public class EditPanel_Process : BasePanel
 
         }
 
-        if (Singleton<UserHelper>.Instance.myUserData.nickname == textField.text || textField.text.Length == 0)
+        if (Singleton<UserHelper>.Instance.myUserData.nickname == textField.text || !nickNameRegex.IsMatch(textField.text))
         {
             if (!(isIconChanged && avatarPath.Length > 0))
             {
@@ -143,6 +143,12 @@ public class EditPanel_Process : BasePanel
 
     void ReNameRequstComplete(bool isSuccess, string responseText)
     {
+        JSONNode N = isSuccess ? JSONNode.Parse(responseText) : null;
+        if (N == null || (int)N["error"] != 0)
+        {
+            PanelManager.Instance.ShowPanleWithAnim(UIName.ToastPanel, null, 0, N == null ? "网络错误" : (string)N["msg"]);
+            return;
+        }
         PanelManager.Instance.ShowPanleWithAnim(UIName.ToastPanel, null, 0, "昵称修改成功");
         if (!isIconChanged)
         {
@@ -152,6 +158,12 @@ public class EditPanel_Process : BasePanel
 
     void ReIconRequstComplete(bool isSuccess, string responseText)
     {
+        JSONNode N = isSuccess ? JSONNode.Parse(responseText) : null;
+        if (N == null || (int)N["error"] != 0)
+        {
+            PanelManager.Instance.ShowPanleWithAnim(UIName.ToastPanel, null, 0, N == null ? "网络错误" : (string)N["msg"]);
+            return;
+        }
         PanelManager.Instance.ShowPanleWithAnim(UIName.ToastPanel, null, 0, "头像修改成功");
         PanelManager.Instance.ClosePanelWidthAnim(UIName.EditPanel);
     }

@@ -86,8 +86,12 @@ public class AccountTests
         string uid = Prefs(app)["KEY_UID"].GetString(), e = "Canvas/EditPanel/";
         app.Run(Tab, "wait 0.5", "click " + Mine + "/TopPanel", "wait 0.5");
         int renames = Backend.Lines.Count(l => l.StartsWith("POST user/username"));
-        Assert.Contains("您未做任何更改", app.Run("type " + e + "NamePanel/InputField ", "click " + e + "TitleBar/RightButton", "wait 1", "tree Canvas/ToastPanel"));
-        Assert.Equal(renames, Backend.Lines.Count(l => l.StartsWith("POST user/username")));   // an empty name is no change
+        foreach (var name in new[] { "", "a b!" })
+            Assert.Contains("您未做任何更改", app.Run("type " + e + "NamePanel/InputField " + name, "click " + e + "TitleBar/RightButton", "wait 1", "tree Canvas/ToastPanel"));
+        Assert.Equal(renames, Backend.Lines.Count(l => l.StartsWith("POST user/username")));   // an empty or invalid name is no change
+        app.Run("type " + e + "NamePanel/InputField " + new string('名', 21), "click " + e + "TitleBar/RightButton");
+        Assert.Contains("昵称长度应为1-20个字", app.Until("昵称长度", 10, "tree Canvas/ToastPanel"));   // the server's refusal, and the panel stays
+        Assert.Contains("RightButton", app.Run("wait 0.5", "tree " + e + "TitleBar"));
 
         var picked = app.Run("type " + e + "NamePanel/InputField 小明", "click " + e + "IconPanel/Icon/Image", "wait 0.5");
         Assert.Matches(@"\[android\] photo picker: picked .*\.png", picked);
@@ -98,6 +102,16 @@ public class AccountTests
         Assert.Contains("GET files/avatar/" + uid + "-", lines);             // `me` handed back the uploaded avatar
         Assert.Contains("Name \"小明\"", app.Tree(Mine + "/TopPanel"));
         Assert.Equal("小明", Prefs(app)["KEY_NICKNAME"].GetString());
+
+        app.Run("click " + Mine + "/TopPanel", "wait 0.5", "click " + e + "IconPanel/Icon/Image", "wait 0.5");
+        Backend.Stop();
+        try
+        {
+            var failed = app.Run("click " + e + "TitleBar/RightButton", "wait 1", "tree Canvas/ToastPanel", "tree " + e + "TitleBar");
+            Assert.Contains("网络错误", failed);                                 // a failed upload says so, and the panel stays
+            Assert.Contains("RightButton", failed);
+        }
+        finally { Backend.Start(); }
     }
 
     [Fact]
