@@ -40,9 +40,9 @@ public class MessageCenterPanel_Process : MonoBehaviour
 
     void Callback(APIRequest apirequest, bool issuccess, string responsetext)
     {
-        JSONNode resultJson = JSONNode.Parse(responsetext);
+        JSONNode resultJson = issuccess ? JSONNode.Parse(responsetext) : null;
 
-        int error = resultJson["error"];
+        int error = issuccess ? (int)resultJson["error"] : -1;
 
         if (issuccess && error == 0)
         {
@@ -71,6 +71,7 @@ public class MessageCenterPanel_Process : MonoBehaviour
 
     void onInitializeItem(GameObject item, int index)
     {
+        ClickListener.Get(item).onClick = null;
         switch ((int)data[index]["link_type"])
         {
             case -1:

@@ -163,24 +163,42 @@ public class AccountTests
     {
         string dataDir;
         const string rows = "Canvas/MessageCenterPanel/Scroll View/Viewport/Content/";
-        using (var app = new HostProcess("Piano"))
+        var seed = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(Backend.RepoRoot, "stubs", "server", "seed.json")))!;
+        for (int i = 4; i < 12; i++)                                          // more than the list's 9 rows, plain messages
+            seed["messages"]!.AsArray().Add(new System.Text.Json.Nodes.JsonObject { ["id"] = "m" + i, ["link_type"] = 0, ["url"] = "", ["message_data"] = "消息" + i, ["push_time"] = 1545400000 + i });
+        string seedFile = Path.Combine(Directory.CreateTempSubdirectory("seed-").FullName, "seed.json");
+        File.WriteAllText(seedFile, seed.ToJsonString());
+        Backend.Start(new() { ["SERVER_SEED"] = seedFile });
+        try
         {
-            app.SignIn();
-            dataDir = app.DataDir;
-            Assert.Matches(@"BackButton\n\s+Image", app.Run(Tab, "wait 0.5", "tree Canvas/MainPanel/Pages/Page4/TitleBar"));   // the dot
-            var list = app.WaitFor("03 ", 10, "click Canvas/MainPanel/Pages/Page4/TitleBar/BackButton", "wait 1", "tree Canvas/MessageCenterPanel");
-            Assert.Matches(@"00 \{UIWarpContentItem\} \{ClickListener\}\n\s+Msg ""本周新增曲谱已上线，快去看看吧。""", list);
-            Assert.Contains("Msg \"系统维护通知：12月20日凌晨2点至4点暂停服务。\"", list);
-            Assert.Contains("POST message/set_read", Backend.Lines);
-            Assert.Matches(@"\[android\] openURL http://127\.0\.0\.1:\d+/files/page/new-scores", app.Run("click " + rows + "00", "wait 0.3"));
-            var none = app.Run("click " + rows + "02", "click " + rows + "03", "wait 0.5", "tree Canvas");
-            Assert.DoesNotContain("openURL", none);
-            Assert.DoesNotContain("PayPanel", none);
-            Assert.Contains("月度会员", app.WaitFor("月度会员", 10, "click " + rows + "01", "wait 1", "tree Canvas/PayPanel"));
+            using (var app = new HostProcess("Piano"))
+            {
+                app.SignIn();
+                dataDir = app.DataDir;
+                Assert.Matches(@"BackButton\n\s+Image", app.Run(Tab, "wait 0.5", "tree Canvas/MainPanel/Pages/Page4/TitleBar"));   // the dot
+                var list = app.WaitFor("03 ", 10, "click Canvas/MainPanel/Pages/Page4/TitleBar/BackButton", "wait 1", "tree Canvas/MessageCenterPanel");
+                Assert.Matches(@"00 \{UIWarpContentItem\} \{ClickListener\}\n\s+Msg ""本周新增曲谱已上线，快去看看吧。""", list);
+                Assert.Contains("Msg \"系统维护通知：12月20日凌晨2点至4点暂停服务。\"", list);
+                Assert.Contains("POST message/set_read", Backend.Lines);
+                Assert.Matches(@"\[android\] openURL http://127\.0\.0\.1:\d+/files/page/new-scores", app.Run("click " + rows + "00", "wait 0.3"));
+                var none = app.Run("click " + rows + "02", "click " + rows + "03", "wait 0.5", "tree Canvas");
+                Assert.DoesNotContain("openURL", none);
+                Assert.DoesNotContain("PayPanel", none);
+                Assert.Contains("月度会员", app.WaitFor("月度会员", 10, "click " + rows + "01", "wait 1", "tree Canvas/PayPanel"));
+                app.Run("click Canvas/PayPanel/TitleBar/BackButton", "wait 1", "down " + rows + "08", "enter Canvas/MessageCenterPanel/TitleBar",
+                    "up Canvas/MessageCenterPanel/TitleBar", "wait 2");
+                Assert.Matches(@"09 \{UIWarpContentItem\} \{ClickListener\}\n\s+Msg ""消息9""", app.Tree(rows));   // the rows of 00 and 01, reused
+                var reused = app.Run("click " + rows + "09", "click " + rows + "10", "wait 1", "tree Canvas");
+                Assert.DoesNotContain("openURL", reused);
+                Assert.DoesNotContain("PayPanel", reused);
+            }
+            using var again = new HostProcess("Piano", dataDir);
+            again.WaitFor(@"\[MainUIScene\]", 20, "wait 1", "tree");
+            Assert.DoesNotMatch(@"BackButton\n\s+Image", again.Run(Tab, "wait 0.5", "tree Canvas/MainPanel/Pages/Page4/TitleBar"));   // all read
+            Backend.Stop();
+            Assert.Contains("网络错误", again.Run("click Canvas/MainPanel/Pages/Page4/TitleBar/BackButton", "wait 1", "tree Canvas/ToastPanel"));   // a failed load says so
         }
-        using var again = new HostProcess("Piano", dataDir);
-        again.WaitFor(@"\[MainUIScene\]", 20, "wait 1", "tree");
-        Assert.DoesNotMatch(@"BackButton\n\s+Image", again.Run(Tab, "wait 0.5", "tree Canvas/MainPanel/Pages/Page4/TitleBar"));   // all read
+        finally { Backend.Start(new Dictionary<string, string>()); }
     }
 
     [Fact]
