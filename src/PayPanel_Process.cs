@@ -42,6 +42,7 @@ public class PayPanel_Process : BasePanel {
 
     void RequestOrderComplete(bool isSuccess, string responseText)
     {
+        if (!isSuccess) return;
         JSONNode nodeData = JSONNode.Parse(responseText);
         int error = nodeData["error"];
         if (isSuccess && (error == 0))
@@ -55,6 +56,7 @@ public class PayPanel_Process : BasePanel {
 
                 OrderItem rightItem = rightOrder.transform.GetComponent<OrderItem>();
                 rightItem.index = 1;
+                rightOrder.SetActive(orderData.Count > 1);
                 rightItem.Data = orderData[1];
             }
         }
@@ -135,6 +137,7 @@ public class PayPanel_Process : BasePanel {
 
     void OneBtnClick()
     {
+        if (orderData == null) return;
         oneBtn.interactable = false;
         twoBtn.interactable = false;
         ModalPayPanel((string)orderData[0]["_id"], 0);
@@ -142,6 +145,7 @@ public class PayPanel_Process : BasePanel {
 
     void TwoBtnClick()
     {
+        if (orderData == null) return;
         oneBtn.interactable = false;
         twoBtn.interactable = false;
         ModalPayPanel((string)orderData[1]["_id"], 1);
