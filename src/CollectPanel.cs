@@ -76,8 +76,8 @@ public class CollectPanel : MonoBehaviour
         APIRequest.Create(string.Empty)
                 .Send(HTTPMethods.Get, "like", null, delegate (APIRequest request,
                         bool success, string text) {
+                            PanelManager.Instance.ClosePanel(UIName.ToastPanel);
                             if (success) {
-                                PanelManager.Instance.ClosePanel(UIName.ToastPanel);
                                 JSONNode node = JSON.Parse(text);
                                 int error = node["error"].AsInt;
                                 if (error == 0) { // 获取成功

@@ -126,9 +126,9 @@ public class CollectionsDetailPanel_Process : BasePanel
 
                 APIRequest.Create(string.Empty).Send(HTTPMethods.Get, "like/like/", parameters, (request, success, text) =>
                 {
+                    PanelManager.Instance.ClosePanel(UIName.ToastPanel);
                     if (success)
                     {
-                        PanelManager.Instance.ClosePanel(UIName.ToastPanel);
                         JSONNode jsonNode = JSONNode.Parse(text);
                         int error = jsonNode["error"].AsInt;
                         if (error == 0)
@@ -225,9 +225,9 @@ public class CollectionsDetailPanel_Process : BasePanel
         APIRequest.Create(string.Empty).Send(HTTPMethods.Get, url, parameters, (request, success, text) =>
         {
             isLoading = false;
+            PanelManager.Instance.ClosePanel(UIName.ToastPanel);
             if (success)
             {
-                PanelManager.Instance.ClosePanel(UIName.ToastPanel);
                 JSONNode jsonNode = JSONNode.Parse(text);
                 int error = jsonNode["error"].AsInt;
                 if (error == 0)
@@ -292,9 +292,9 @@ public class CollectionsDetailPanel_Process : BasePanel
 
         APIRequest.Create(string.Empty).Send(HTTPMethods.Get, "like/like/", parameters, (request, success, text) =>
         {
+            PanelManager.Instance.ClosePanel(UIName.ToastPanel);
             if (success)
             {
-                PanelManager.Instance.ClosePanel(UIName.ToastPanel);
                 JSONNode jsonNode = JSONNode.Parse(text);
                 int error = jsonNode["error"].AsInt;
                 if (error == 0)

@@ -83,11 +83,9 @@ public class MusicLibraryListPanel : BasePanel
                  // Cleared on every reply, including failures, so the scroll view can request
                  // again.
                  MusicLibraryScrollView.isLoading = false;
+                 PanelManager.Instance.ClosePanel(UIName.ToastPanel);
                  if (success)
                  {
-                     // The loading toast is closed only on success; a failed request leaves it
-                     // open.
-                     PanelManager.Instance.ClosePanel(UIName.ToastPanel);
                      var rnData = JSON.Parse(text);
                      var error = rnData["error"].AsInt;
                      if (error == 0)

@@ -84,9 +84,9 @@ public class MusicLibraryListPanel_Process : BasePanel {
  {
      MusicLibraryScrollView.isLoading = false;
 
+     PanelManager.Instance.ClosePanel(UIName.ToastPanel);
      if (success)
      {
-         PanelManager.Instance.ClosePanel(UIName.ToastPanel);
          JSONNode root = JSON.Parse(text);
          int error = root["error"].AsInt;
          if (error == 0)

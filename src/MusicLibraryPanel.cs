@@ -116,14 +116,13 @@ public class MusicLibraryPanel : MonoBehaviour {
 
         PanelManager.Instance.ShowPanle(UIName.ToastPanel, null,1);
         // isLoading is cleared on any reply, including failures, so a failed page can be requested
-        // again. The toast is closed only on success.
+        // again. The toast is closed on any reply too.
         APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "score/home", data, (request, success, text) => {
             isLoading = false;
 
+            PanelManager.Instance.ClosePanel(UIName.ToastPanel);
             if (success)
             {
-                PanelManager.Instance.ClosePanel(UIName.ToastPanel);
-
                 JSONNode jsonNode = JSON.Parse(text);
                 int error = jsonNode["error"].AsInt;
                 if (error == 0)
@@ -631,10 +630,9 @@ public class MusicLibraryPanel : MonoBehaviour {
             // The favourite toggle trusts the server's returned state. Only this cell's mark is
             // updated, not _scoresArray, so a recycled cell shows the state stored in the array.
             APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "like/like/", data, (request, success, text) => {
+                PanelManager.Instance.ClosePanel(UIName.ToastPanel);
                 if (success)
                 {
-                    PanelManager.Instance.ClosePanel(UIName.ToastPanel);
-
                     JSONNode jsonNode = JSON.Parse(text);
                     int error = jsonNode["error"].AsInt;
                     if (error == 0)

@@ -115,9 +115,9 @@ public class MusicLibraryPanel_Process : MonoBehaviour
  delegate (APIRequest request, bool success, string text)
  {
      isLoading = false;
+     PanelManager.Instance.ClosePanel(UIName.ToastPanel);
      if (success)
      {
-         PanelManager.Instance.ClosePanel(UIName.ToastPanel);
          JSONNode root = JSON.Parse(text);
                 int error = root["error"].AsInt;
 
@@ -613,9 +613,9 @@ public class MusicLibraryPanel_Process : MonoBehaviour
             apiRequest.Send(HTTPMethods.Get, "like/like/", parameter,
      delegate (APIRequest request, bool success, string text)
      {
+         PanelManager.Instance.ClosePanel(UIName.ToastPanel);
          if (success)
          {
-             PanelManager.Instance.ClosePanel(UIName.ToastPanel);
              JSONNode root = JSON.Parse(text);
              int error = root["error"].AsInt;
              if (error == 0)

@@ -199,9 +199,9 @@ public class MusicLibraryScrollView : MonoBehaviour
                         APIRequest.Create(string.Empty)
                             .Send(HTTPMethods.Get, "like/like/", parameters, delegate (APIRequest request,
                                     bool success, string text) {
+                                        PanelManager.Instance.ClosePanel(UIName.ToastPanel);
                                         if (success) {
                                             
-                                            PanelManager.Instance.ClosePanel(UIName.ToastPanel);
                                             JSONNode node = JSON.Parse (text);
                                                 int error = node["error"].AsInt;
                                                 if (error == 0) { // 获取成功

@@ -214,10 +214,9 @@ public class MusicLibrarySearchPanel : MonoBehaviour
 	{
         PanelManager.Instance.ShowPanle(UIName.ToastPanel, null, 1);
         APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "hot/search/" , null, (request, success, text) => {
+            PanelManager.Instance.ClosePanel(UIName.ToastPanel);
             if (success)
             {
-                PanelManager.Instance.ClosePanel(UIName.ToastPanel);
-
                 JSONNode jsonNode = JSON.Parse(text);
                 int error = jsonNode["error"].AsInt;
                 if (error == 0)
@@ -263,10 +262,9 @@ public class MusicLibrarySearchPanel : MonoBehaviour
             // The shared static loading flag is cleared on every reply so that failures do not
             // block further paging.
             MusicLibraryScrollView.isLoading = false;
+            PanelManager.Instance.ClosePanel(UIName.ToastPanel);
             if (success)
             {
-                PanelManager.Instance.ClosePanel(UIName.ToastPanel);
-
                 JSONNode jsonNode = JSON.Parse(text);
                 int error = jsonNode["error"].AsInt;
                 if (error == 0)

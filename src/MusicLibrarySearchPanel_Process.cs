@@ -178,9 +178,9 @@ public class MusicLibrarySearchPanel_Process : MonoBehaviour
         PanelManager.Instance.ShowPanle(UIName.ToastPanel, null, 1);
         APIRequest.Create(string.Empty).Send(BestHTTP.HTTPMethods.Get, "hot/search/", null, (APIRequest request, bool success, string text) =>
         {
+            PanelManager.Instance.ClosePanel(UIName.ToastPanel);
             if (success)
             {
-                PanelManager.Instance.ClosePanel(UIName.ToastPanel);
                 JSONNode nodeData = JSON.Parse(text);
                 int error = nodeData["error"].AsInt;
                 if (error == 0)
@@ -239,9 +239,9 @@ public class MusicLibrarySearchPanel_Process : MonoBehaviour
         APIRequest.Create(string.Empty).Send(BestHTTP.HTTPMethods.Get, "score/search", fields, (APIRequest request, bool success, string text) =>
         {
             MusicLibraryScrollView.isLoading = false;
+            PanelManager.Instance.ClosePanel(UIName.ToastPanel);
             if (success)
             {
-                PanelManager.Instance.ClosePanel(UIName.ToastPanel);
                 JSONNode nodeData = JSON.Parse(text);
                 int error = nodeData["error"].AsInt;
                 if (error == 0)

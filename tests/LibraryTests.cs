@@ -183,6 +183,42 @@ public class LibraryTests
     }
 
     [Fact]
+    public void With_the_server_down_each_library_request_closes_its_loading_toast()
+    {
+        using var app = Boot();
+        const string S = "Canvas/MusicLibrarySearchPanel";
+        app.Run("click " + Rows + "/00/Collct");
+        SignIn(app, "13800000045");
+        app.Run("click " + Banners + "/03");
+        TreeWith(app, Detail, "欢乐颂", "wait 0.5");
+        app.Run("click " + Detail + "/TitleBar/SearchButton", "wait 1", "type " + S + "/SearchBar/InputField 贝多芬");
+        TreeWith(app, S + "/ScrollView", "欢乐颂");
+
+        var stuck = new List<string>();                  // the steps after which a toast still shows
+        void Fails(string route, params string[] commands)
+        {
+            app.WaitFor(@"\[api\] Get " + Regex.Escape(route) + @"\S* failed", 5, commands);
+            if (app.Run("wait 0.2", "tree Canvas/ToastPanel").Contains("ToastPanel {")) stuck.Add(route + " after " + commands[^1]);
+        }
+        Backend.Stop();
+        try
+        {
+            Fails("like/like/", "click " + S + "/ScrollView/Viewport/Content/00/Collct");
+            Fails("score/search", "type " + S + "/SearchBar/InputField 莫扎特");
+            Fails("like/like/", "click " + S + "/SearchBar/CancelButton", "wait 0.5", "click " + Detail + "/Scroll View/Viewport/Content/00/Collct");
+            Fails("like/like/", "click " + Detail + "/Header/Collct");
+            Fails("like/like/", "click " + Detail + "/TitleBar/BackButton", "wait 0.5", "click " + Rows + "/00/Collct");
+            Fails("score/collections/", "click " + Banners + "/03");
+            Fails("hot/search/", "click " + Detail + "/TitleBar/BackButton", "wait 0.5", "click " + P0 + "/TitleBar/SearchButton");
+            Fails("score/collections", "click " + S + "/SearchBar/CancelButton", "wait 0.5", "click " + Rows + "/Compilations(Clone)/Title/More");
+            Fails("score/home", "click Canvas/MusicLibraryListPanel/TitleBar/BackButton", "wait 0.5", "click Canvas/MainPanel/BottomTabbar/1");
+            Fails("like", "click Canvas/MainPanel/BottomTabbar/4", "wait 0.5", "click Canvas/MainPanel/Pages/Page4/MinePanel/Panel/Card1");
+        }
+        finally { Backend.Start(); }
+        Assert.True(stuck.Count == 0, "a toast stays: " + string.Join("\n", stuck));
+    }
+
+    [Fact]
     public void My_favourites_lists_the_users_collections_and_scores()
     {
         const string Phone = "13800000044";
