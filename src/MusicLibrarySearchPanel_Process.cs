@@ -75,6 +75,7 @@ public class MusicLibrarySearchPanel_Process : MonoBehaviour
                     }
                     else
                     {
+                        curPage = 0;
                         PanelProcess_reqSearch(this.inputField.text);
                     }
                 }
