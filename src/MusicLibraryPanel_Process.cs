@@ -398,6 +398,8 @@ public class MusicLibraryPanel_Process : MonoBehaviour
             _bannerWarp.Init(_bannerJsonArray.Count);
         }
 
+        // The title and collections blocks of the previous load are removed, so a tab switch does not pile them up.
+        foreach (GameObject old in scrollContent.getChildren()) if (old.name == scroresTitleObj.name + "(Clone)" || old.name == compilationsObj.name + "(Clone)") GameObject.Destroy(old);
         GameObject outObj2 = GameObject.Instantiate(scroresTitleObj) as GameObject;
         outObj2.layer = scrollContent.layer;
         outObj2.transform.SetParent(scrollContent.transform, false);
