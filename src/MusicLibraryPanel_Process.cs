@@ -655,8 +655,9 @@ public class MusicLibraryPanel_Process : MonoBehaviour
         }
     }
 
-    void PanelProcess_delayReqNetwork(bool PanelProcess_delay = true)
+    void PanelProcess_delayReqNetwork()
     {
+        bool PanelProcess_delay = true;
         if (PanelProcess_delay)
         {
             PanelProcess_reqNetwork(true);
