@@ -74,6 +74,7 @@ public class LibraryTests
         Assert.Equal(new[] { "小星星", "玛丽有只小羊羔", "两只老虎", "生日快乐" },
             Regex.Matches(tree, "TitleText \"(.*)\"").Select(m => m.Groups[1].Value));   // replaced, not appended to 流行
         Assert.Contains("睡前儿歌", tree);
+        Assert.Equal(2, Regex.Matches(tree, @"(ScoresTitle|Compilations)\(Clone\)").Count);   // 流行's blocks are gone
 
         app.Run("click Canvas/MainPanel/BottomTabbar/2");
         tree = TreeWith(app, "Canvas/MainPanel/Pages/Page2", "C大调音阶");
@@ -153,6 +154,11 @@ public class LibraryTests
         Assert.DoesNotContain("每日练习", tree);
         Drag(app, S + "/ScrollView/Viewport/Content/07", S + "/SearchBar");
         Assert.Contains("08 {UIWarpContentItem}", TreeWith(app, S + "/ScrollView", "每日练习"));
+        mark = Backend.Lines.Length;                                      // a type switch after paging starts at page 0
+        app.Run("click " + S + "/ToggleGroup/1", "wait 1");
+        Assert.Contains("text=群星&score_type=scores&page=0", Sent(mark));
+        Assert.Contains("ScrollView {", app.Tree(S + "/ScrollView"));     // shown, though no score is by 群星
+        app.Run("click " + S + "/ToggleGroup/0", "wait 1");
 
         mark = Backend.Lines.Length;
         Assert.Matches("search \n", app.Run("type " + Input + " ", "wait 1"));   // an empty field is ignored
