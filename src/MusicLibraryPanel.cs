@@ -152,6 +152,10 @@ public class MusicLibraryPanel : MonoBehaviour {
                     
                 }
             }
+            else if (isLoadMore)
+            {
+                curPage--;
+            }
         }, null);
 	}
 
