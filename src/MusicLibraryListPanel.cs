@@ -60,7 +60,7 @@ public class MusicLibraryListPanel : BasePanel
         scrollView.onRequestMoreData = () =>
         {
             // Advances the page before the request; the response's paging.page then overwrites
-            // curPage.
+            // curPage, and a failed request steps it back.
             curPage += 1;
             reqNetwork();
         };
@@ -104,6 +104,10 @@ public class MusicLibraryListPanel : BasePanel
                              scrollView.IninData(pageType, data, total);
                          }
                      }
+                 }
+                 else if (curPage > 0)
+                 {
+                     curPage -= 1;
                  }
              });
     }
