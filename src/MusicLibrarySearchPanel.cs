@@ -156,7 +156,7 @@ public class MusicLibrarySearchPanel : MonoBehaviour
 
 		float cellHeight = 40;
 
-		for (int i = 0;i<jsonArray.Count;i++)
+		for (int i = 0;jsonArray != null && i<jsonArray.Count;i++)
 		{
 			string keyWord = jsonArray[i]["text"];
 

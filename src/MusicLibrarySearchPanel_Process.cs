@@ -122,7 +122,7 @@ public class MusicLibrarySearchPanel_Process : MonoBehaviour
         {
             return;
         }
-        for (int i = 0; i < jsonArray.Count; i++)
+        for (int i = 0; jsonArray != null && i < jsonArray.Count; i++)
         {
             string text = (string)jsonArray[i]["text"];
             if (i == 0)
