@@ -826,14 +826,14 @@ public static class GameObjectPanelExtend
 	{
 		GameObject clone = gameObj.clone<GameObject> (true, "imageNode");
 		UISkewImage image = clone.GetComponent<UISkewImage>();
-		image.color = Color.black;
-		image.OffsetLeftBottom = Vector3.zero;
-		image.OffsetLeftTop = Vector3.zero;
-		image.OffsetRightBottom = Vector3.zero;
-		image.OffsetRightTop = Vector3.zero;
-		image.type = Image.Type.Simple;
 		if (image != null)
 		{
+			image.color = Color.black;
+			image.OffsetLeftBottom = Vector3.zero;
+			image.OffsetLeftTop = Vector3.zero;
+			image.OffsetRightBottom = Vector3.zero;
+			image.OffsetRightTop = Vector3.zero;
+			image.type = Image.Type.Simple;
 			image.sprite = sprite;
 			if (sprite != null && setNativeSize)
 				image.SetNativeSize ();
