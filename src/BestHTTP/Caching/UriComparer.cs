@@ -13,7 +13,7 @@ namespace BestHTTP.Caching
 
         public int GetHashCode(Uri uri)
         {
-            return uri.ToString().GetHashCode();
+            return uri.GetComponents(UriComponents.Scheme | UriComponents.Host | UriComponents.Port | UriComponents.PathAndQuery, UriFormat.SafeUnescaped).GetHashCode();
         }
     }
 }
