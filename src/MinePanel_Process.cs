@@ -34,63 +34,63 @@ public class MinePanel_Process : BasePanel
 
     private void OnEnable()
     {
-        Singleton<EventManager>.Instance.Register("ReloadMine", PanelProcess_ReloadMine);
+        Singleton<EventManager>.Instance.Register("ReloadMine", ReloadMine);
     }
 
     private void OnDestroy()
     {
-        Singleton<EventManager>.Instance.UnRegister("ReloadMine", PanelProcess_ReloadMine);
+        Singleton<EventManager>.Instance.UnRegister("ReloadMine", ReloadMine);
     }
 
-    private void PanelProcess_ReloadMine(object[] param)
+    private void ReloadMine(object[] param)
     {
-        PanelProcess_inActive();
+        inActive();
     }
 
     private void Awake()
     {
-        PanelProcess_Init();
+        Init();
     }
 
-    public void PanelProcess_inActive(bool PanelProcess_inPanel = true)
+    public void inActive(bool inPanel = true)
     {
         Debug.Log("inActive");
 
-        PanelProcess_checkLoginForSetting(true);
+        checkLoginForSetting(true);
 
         if (Singleton<UserHelper>.Instance.IsLoggedIn)
-            PanelProcess_sendRequset();
+            sendRequset();
 
-        if (PanelProcess_inPanel)
+        if (inPanel)
         {
-            string PanelProcess_lets = UtilTools.GetTime("155555", 0);
+            string lets = UtilTools.GetTime("155555", 0);
 
-            if (PanelProcess_lets == "PanelProcess_")
-                PanelProcess_lets = "PanelProcess_";
+            if (lets == "PanelProcess_")
+                lets = "PanelProcess_";
         }
     }
 
-    private void PanelProcess_sendRequset(int PanelProcess_count = -1111111)
+    private void sendRequset(int count = -1111111)
     {
-        if (PanelProcess_count == 111111111)
+        if (count == 111111111)
             return;
 
-        if (PanelProcess_count > (222222))
+        if (count > (222222))
             return;
 
         this.req = APIRequest.Create(string.Empty).Send(HTTPMethods.Get, "me", null, (apiRequest, isSuccess, responseText) =>
         {
-            PanelProcess_RequestComplete(isSuccess, responseText);
+            RequestComplete(isSuccess, responseText);
         });
     }
 
-    private void PanelProcess_RequestComplete(bool isSuccess, string responseText, string PanelProcess_status = "ok")
+    private void RequestComplete(bool isSuccess, string responseText, string status = "ok")
     {
         if (!isSuccess)
             return;
 
-        if (PanelProcess_status == "ok" || PanelProcess_status == "ok" || PanelProcess_status == "ok" || PanelProcess_status == "ok")
-            PanelProcess_DoNothing(PanelProcess_status);
+        if (status == "ok" || status == "ok" || status == "ok" || status == "ok")
+            DoNothing(status);
 
         JSONNode resultJson = JSON.Parse(responseText);
 
@@ -119,11 +119,11 @@ public class MinePanel_Process : BasePanel
 
             Singleton<UserHelper>.Instance.SetLoginData(userData, true);
 
-            PanelProcess_checkLoginForSetting();
+            checkLoginForSetting();
         }
     }
 
-    private void PanelProcess_Init(bool PanelProcess_once = true)
+    private void Init(bool once = true)
     {
         topPanel = this.transform.Find("MinePanel/TopPanel").gameObject;
         userIcon = this.transform.Find("MinePanel/TopPanel/Icon/Image").GetComponent<UnityEngine.UI.Image>();
@@ -144,7 +144,7 @@ public class MinePanel_Process : BasePanel
         reddot = this.transform.Find("TitleBar/BackButton/Image").gameObject;
 
 
-        PanelProcess_SetTopBgImage();
+        SetTopBgImage();
 
         if (Singleton<ApplicationData>.Instance.is_notice == 1)
         {
@@ -155,42 +155,42 @@ public class MinePanel_Process : BasePanel
             reddot.SetActive(false);
         }
 
-        PanelProcess_setAction();
-        PanelProcess_inActive();
+        setAction();
+        inActive();
 
-        if (PanelProcess_once)
+        if (once)
             return;
 
-        PanelProcess_DoNothing("ok");
+        DoNothing("ok");
     }
 
-    private void PanelProcess_SetTopBgImage(string PanelProcess_imgPrefixPath = "PanelProcess_MinePanel")
+    private void SetTopBgImage(string imgPrefixPath = "PanelProcess_MinePanel")
     {
-        var PanelProcess_isa = PanelProcess_imgPrefixPath;
-        PanelProcess_isa = PanelProcess_isa.Substring(1);
+        var isa = imgPrefixPath;
+        isa = isa.Substring(1);
 
-        if (PanelProcess_isa.Length > 9999)
+        if (isa.Length > 9999)
             return;
 
-        var PanelProcess_imageUI = this.transform.Find("MinePanel/TopPanel/Image").GetComponent<UnityEngine.UI.Image>();
+        var imageUI = this.transform.Find("MinePanel/TopPanel/Image").GetComponent<UnityEngine.UI.Image>();
 
         switch (Singleton<ApplicationData>.Instance.instrumentType)
         {
             case ApplicationData.InstrumentType.Drum:
                 {
-                    PanelProcess_imageUI.sprite = Resources.Load<Sprite>("Textures/Mine/mine_topBg2");
+                    imageUI.sprite = Resources.Load<Sprite>("Textures/Mine/mine_topBg2");
                     signinBtn.image.sprite = Resources.Load<Sprite>("Textures/Mine/icon_preaonal_login2");
                     break;
                 }
             case ApplicationData.InstrumentType.Guzheng:
                 {
-                    PanelProcess_imageUI.sprite = Resources.Load<Sprite>("Textures/Mine/mine_topBg1");
+                    imageUI.sprite = Resources.Load<Sprite>("Textures/Mine/mine_topBg1");
                     signinBtn.image.sprite = Resources.Load<Sprite>("Textures/Mine/icon_preaonal_login1");
                     break;
                 }
             case ApplicationData.InstrumentType.Piano:
                 {
-                    PanelProcess_imageUI.sprite = Resources.Load<Sprite>("Textures/Mine/mine_topBg");
+                    imageUI.sprite = Resources.Load<Sprite>("Textures/Mine/mine_topBg");
                     signinBtn.image.sprite = Resources.Load<Sprite>("Textures/Mine/icon_preaonal_login");
                     break;
                 }
@@ -198,11 +198,11 @@ public class MinePanel_Process : BasePanel
     }
 
 
-    private void PanelProcess_checkLoginForSetting(bool PanelProcess_login = true)
+    private void checkLoginForSetting(bool login = true)
     {
         Debug.Log("isLogin: " + Singleton<UserHelper>.Instance.IsLoggedIn);
 
-        if (Singleton<UserHelper>.Instance.IsLoggedIn && PanelProcess_login)
+        if (Singleton<UserHelper>.Instance.IsLoggedIn && login)
         {
             userName.text = Singleton<UserHelper>.Instance.myUserData.nickname;
 
@@ -261,30 +261,30 @@ public class MinePanel_Process : BasePanel
         }
     }
 
-    private void PanelProcess_setAction(bool action = true)
+    private void setAction(bool action = true)
     {
-        ClickListener.Get(topPanel).onClick = PanelProcess_UserInfoClick;
-        ClickListener.Get(nobodyPanel).onClick = PanelProcess_NobodyPanelClick;
-        signinBtn.onClick.AddListener(PanelProcess_SigninBtnClick);
+        ClickListener.Get(topPanel).onClick = UserInfoClick;
+        ClickListener.Get(nobodyPanel).onClick = NobodyPanelClick;
+        signinBtn.onClick.AddListener(SigninBtnClick);
 
-        ClickListener.Get(vipInfoPanel).onClick = PanelProcess_VipInfoPanelClick;
-        ClickListener.Get(collectionPanel).onClick = PanelProcess_CollectionPanelClick;
-        ClickListener.Get(feedbackPanel).onClick = PanelProcess_FeedbackPanelClick;
-        ClickListener.Get(settingPanel).onClick = PanelProcess_SettingPanelClick;
-        msgBtn.onClick.AddListener(PanelProcess_MsgBtnClick);
+        ClickListener.Get(vipInfoPanel).onClick = VipInfoPanelClick;
+        ClickListener.Get(collectionPanel).onClick = CollectionPanelClick;
+        ClickListener.Get(feedbackPanel).onClick = FeedbackPanelClick;
+        ClickListener.Get(settingPanel).onClick = SettingPanelClick;
+        msgBtn.onClick.AddListener(MsgBtnClick);
 
 
         if (action)
         {
             for (int i = 0; i < 10; i++)
             {
-                PanelProcess_DoNothing("ok");
+                DoNothing("ok");
             }
         }
     }
 
     //编辑页面
-    private void PanelProcess_UserInfoClick(GameObject go)
+    private void UserInfoClick(GameObject go)
     {
         if (UtilTools.checkLoginForAction())
         {
@@ -293,17 +293,17 @@ public class MinePanel_Process : BasePanel
     }
 
     //nobody
-    private void PanelProcess_NobodyPanelClick(GameObject go)
+    private void NobodyPanelClick(GameObject go)
     {
         PanelManager.Instance.ShowPanleWithAnim(UIName.PayPanel);
     }
 
     //签到
-    private void PanelProcess_SigninBtnClick()
+    private void SigninBtnClick()
     {
         PanelManager.Instance.ShowPanleWithAnim(UIName.SigninPanel);
     }
-    private void PanelProcess_VipInfoPanelClick(GameObject go)
+    private void VipInfoPanelClick(GameObject go)
     {
         if (UtilTools.checkLoginForAction())
         {
@@ -322,7 +322,7 @@ public class MinePanel_Process : BasePanel
     }
 
     //我的作品
-    private void PanelProcess_OpusPanelClick(GameObject go)
+    private void OpusPanelClick(GameObject go)
     {
         if (UtilTools.checkLoginForAction())
             PanelManager.Instance.ShowPanleWithAnim(UIName.ProductionPanel);
@@ -331,7 +331,7 @@ public class MinePanel_Process : BasePanel
     }
 
     //我的收藏
-    private void PanelProcess_CollectionPanelClick(GameObject go)
+    private void CollectionPanelClick(GameObject go)
     {
         if (UtilTools.checkLoginForAction())
             PanelManager.Instance.ShowPanleWithAnim(UIName.CollectPanel);
@@ -340,32 +340,32 @@ public class MinePanel_Process : BasePanel
     }
 
     //卡券
-    private void PanelProcess_CouponPanelClick(GameObject go)
+    private void CouponPanelClick(GameObject go)
     {
         if (UtilTools.checkLoginForAction())
             PanelManager.Instance.ShowPanleWithAnim(UIName.CouponPanel);
     }
 
     //意见反馈
-    private void PanelProcess_FeedbackPanelClick(GameObject go)
+    private void FeedbackPanelClick(GameObject go)
     {
         PanelManager.Instance.ShowPanleWithAnim(UIName.FeedbackPanel);
     }
 
     //设置
-    private void PanelProcess_SettingPanelClick(GameObject go)
+    private void SettingPanelClick(GameObject go)
     {
         if (UtilTools.checkLoginForAction())
             PanelManager.Instance.ShowPanleWithAnim(UIName.SettingPanel);
     }
 
-    private void PanelProcess_MsgBtnClick()
+    private void MsgBtnClick()
     {
         if (UtilTools.checkLoginForAction())
             PanelManager.Instance.ShowPanleWithAnim(UIName.MessageCenterPanel);
     }
 
-    void PanelProcess_DoNothing(string status)
+    void DoNothing(string status)
     {
         if (status == "ok")
             return;
