@@ -202,9 +202,7 @@ public class MinePanel : BasePanel
 		if (UserHelper.Instance.IsLoggedIn)
 		{
 			userName.text = UserHelper.Instance.myUserData.nickname;
-			string imageUrl = string.Empty;
-
-			imageUrl = UserHelper.Instance.myUserData.avatar_url;
+			string imageUrl = UserHelper.Instance.myUserData.avatar_url;
 			// An empty avatar URL leaves the icon in its current active state rather than hiding
 			// it.
 			if (imageUrl.Length > 0)

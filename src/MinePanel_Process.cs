@@ -206,8 +206,7 @@ public class MinePanel_Process : BasePanel
         {
             userName.text = Singleton<UserHelper>.Instance.myUserData.nickname;
 
-            string url = string.Empty;
-            url = Singleton<UserHelper>.Instance.myUserData.avatar_url;
+            string url = Singleton<UserHelper>.Instance.myUserData.avatar_url;
 
             if (url.Length > 0)
             {

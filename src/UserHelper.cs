@@ -166,8 +166,6 @@ public class UserHelper : Singleton<UserHelper>
 
     public string getSavedPhone()
     {
-        string result = string.Empty;
-        result = PlayerPrefs.GetString(KEY_TELPHONE);
-        return result;
+        return PlayerPrefs.GetString(KEY_TELPHONE);
     }
 }
