@@ -163,16 +163,16 @@ public class SettingPanel_Process : BasePanel
         long size = 0;
         if (!File.Exists(filePath))
         {
-            string[] str = Directory.GetFileSystemEntries(filePath);
-            foreach (string p in str)
+            string[] fileSystemEntries = Directory.GetFileSystemEntries(filePath);
+            foreach (string p in fileSystemEntries)
             {
                 size += FileSize(p);
             }
         }
         else
         {
-            FileInfo fit = new FileInfo(filePath);
-            return fit.Length;
+            FileInfo f = new FileInfo(filePath);
+            return f.Length;
         }
         return size;
     }
