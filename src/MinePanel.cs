@@ -40,8 +40,8 @@ public class MinePanel : BasePanel
 
 	void OnEnable()
 	{
-		// Registered in OnEnable but removed only in OnDestroy, so each re-enable registers the
-		// handler once more unless EventManager ignores duplicates.
+		// Registered in OnEnable but removed only in OnDestroy; EventManager ignores a second
+		// registration of the same handler, so a re-enable adds none.
 		EventManager.Instance.Register("ReloadMine", ReloadMine);
 	}
 
@@ -51,8 +51,8 @@ public class MinePanel : BasePanel
 	}
 
 	/// <summary>
-	/// Raised by SettingPanel when it is disabled, so closing settings or signing out refreshes
-	/// this page.
+	/// Raised when the sign-in, edit-profile, settings or payment panel is disabled and after a
+	/// successful payment, so closing one of them or signing out refreshes this page.
 	/// </summary>
 	void ReloadMine(params object[] param)
 	{
