@@ -40,8 +40,8 @@ public class SettingPanel : BasePanel {
         goBackBtn = transform.Find("TitleBar/GoBackButton").GetComponent<Button>();
         phoneText = transform.Find("Panel0/RightText").GetComponent<Text>();
         editPanel = transform.Find("Panel1").gameObject;
-        // The switch starts from isReceive as loaded when the panel is created, not re-read on
-        // later openings.
+        // The switch starts from the user data's isReceive, read each time the panel is created
+        // (closing the panel destroys it).
         if(UserHelper.Instance.myUserData.isReceive == 1)
         {
             isOn = true;
