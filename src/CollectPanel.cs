@@ -40,14 +40,14 @@ public class CollectPanel : MonoBehaviour
                     curType = int.Parse(go.name);
                     if (curType == 0) {
                         if (_collectionArray != null) {
-                            scrollView.IninData(curType, _collectionArray, _collectionArray.Count);
+                            scrollView.InitData(curType, _collectionArray, _collectionArray.Count);
                         }
                        
                     } else {
 
                         if (_scoreArray != null)
                         {
-                            scrollView.IninData(curType, _scoreArray, _scoreArray.Count);
+                            scrollView.InitData(curType, _scoreArray, _scoreArray.Count);
                         }
                     }
 				}
@@ -94,7 +94,7 @@ public class CollectPanel : MonoBehaviour
                                     {
                                         if (_collectionArray != null)
                                         {
-                                            scrollView.IninData(curType, _collectionArray, _collectionArray.Count);
+                                            scrollView.InitData(curType, _collectionArray, _collectionArray.Count);
                                         }
                                     }
                                     else
@@ -102,7 +102,7 @@ public class CollectPanel : MonoBehaviour
 
                                         if (_scoreArray != null)
                                         {
-                                            scrollView.IninData(curType, _scoreArray, _scoreArray.Count);
+                                            scrollView.InitData(curType, _scoreArray, _scoreArray.Count);
                                         }
                                     }
                                 }

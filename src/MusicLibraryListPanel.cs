@@ -101,7 +101,7 @@ public class MusicLibraryListPanel : BasePanel
                          }
                          else
                          {
-                             scrollView.IninData(pageType, data, total);
+                             scrollView.InitData(pageType, data, total);
                          }
                      }
                  }

@@ -101,7 +101,7 @@ public class MusicLibraryListPanel_Process : BasePanel {
              }
              else
              {
-                scrollView.IninData(pageType,dataArray, totalcount);
+                scrollView.InitData(pageType,dataArray, totalcount);
                     }
          }
      }

@@ -22,7 +22,7 @@ public class MusicLibraryScrollView : MonoBehaviour
     private JSONArray listData;
     private int curType;
 
-	public void IninData(int pageType, JSONArray _jsonArray,int totalCount)
+	public void InitData(int pageType, JSONArray _jsonArray,int totalCount)
     {
 		if (_uiWarpContent != null) {
 			GameObjectPanelExtend.destroy (_uiWarpContent);

@@ -283,7 +283,7 @@ public class MusicLibrarySearchPanel : MonoBehaviour
                     else
                     {
                         scrollView.gameObject.SetActive(true);
-                        scrollView.IninData(curType, searchArray, total);
+                        scrollView.InitData(curType, searchArray, total);
 
                     }
                 }

@@ -259,7 +259,7 @@ public class MusicLibrarySearchPanel_Process : MonoBehaviour
                     else
                     {
                         scrollView.gameObject.SetActive(true);
-                        scrollView.IninData(curType, dataArr, total);
+                        scrollView.InitData(curType, dataArr, total);
                     }
                 }
             }
