@@ -54,13 +54,13 @@ public class MusicLibraryPanel : MonoBehaviour {
 
     private float scrollContentWidth;
 
-    private bool isMoveing = false;
+    private bool isMoving = false;
 
     private float preScrollLocation = 0;
 
     private UIWarpContent _bannerWarp;
 
-    private ScrollRect _banneScrollRect;
+    private ScrollRect _bannerScrollRect;
 
     private int bannerCurIndex = 0;
 
@@ -231,7 +231,7 @@ public class MusicLibraryPanel : MonoBehaviour {
         int compilationsheight = 0;
 
         int compilationsCount = _collectionsArray.Count;
-        int magirY = 0;
+        int marginY = 0;
         int titleMarginTop = 92;
         int titleMarginTop2 = 0;
 
@@ -239,24 +239,24 @@ public class MusicLibraryPanel : MonoBehaviour {
         {
             // On home, the banner takes the top 420 units, so everything else is shifted down by
             // that amount.
-            magirY = -420;
+            marginY = -420;
         }
         if(compilationsCount == 0)
         {
-            uiWarpContent.paddingTop = titleMarginTop + System.Math.Abs(magirY);
-            titleMarginTop2 = magirY;
+            uiWarpContent.paddingTop = titleMarginTop + System.Math.Abs(marginY);
+            titleMarginTop2 = marginY;
         }
         else if(compilationsCount < 4)
         {
             compilationsheight = 340;
-            uiWarpContent.paddingTop = compilationsheight + titleMarginTop + System.Math.Abs(magirY);
-            titleMarginTop2 = -compilationsheight - 12 + magirY;
+            uiWarpContent.paddingTop = compilationsheight + titleMarginTop + System.Math.Abs(marginY);
+            titleMarginTop2 = -compilationsheight - 12 + marginY;
         }
         else
         {
             compilationsheight = 640;
-            uiWarpContent.paddingTop = compilationsheight + titleMarginTop + System.Math.Abs(magirY);
-            titleMarginTop2 = -compilationsheight - 12 + magirY;
+            uiWarpContent.paddingTop = compilationsheight + titleMarginTop + System.Math.Abs(marginY);
+            titleMarginTop2 = -compilationsheight - 12 + marginY;
         }
 
 		uiWarpContent.onInitializeItem = onInitializeItem;
@@ -316,7 +316,7 @@ public class MusicLibraryPanel : MonoBehaviour {
 
 
             _bannerWarp = bannerClone.GetComponent<UIWarpContent>();
-            _banneScrollRect = bannerClone.GetComponent<ScrollRect>();
+            _bannerScrollRect = bannerClone.GetComponent<ScrollRect>();
 
             _bannerWarp.viewCount = _bannerJsonArray.Count;
             // viewCount equals the banner count and reuse is off, so each banner keeps its own
@@ -327,7 +327,7 @@ public class MusicLibraryPanel : MonoBehaviour {
             // one step.
             _bannerWarp.onValueChange = delegate (Vector2 vector2)
             {
-                if(!isMoveing)
+                if(!isMoving)
                 {
                     float curScrollLocation = scrollContentWidth * vector2.x;
 
@@ -415,7 +415,7 @@ public class MusicLibraryPanel : MonoBehaviour {
             GameObject compilationsClone = GameObject.Instantiate(compilationsObj);
             compilationsClone.layer = scrollContent.layer;
             compilationsClone.transform.SetParent(scrollContent.transform, false);
-            compilationsClone.setPosition(new Vector2(0, magirY));
+            compilationsClone.setPosition(new Vector2(0, marginY));
             compilationsClone.setContentSizeY(compilationsheight);
 
             GameObject gridView = compilationsClone.getChildByName("GridView");
@@ -701,11 +701,11 @@ public class MusicLibraryPanel : MonoBehaviour {
     {
         if (bannerCurIndex + index < 0 || bannerCurIndex + index >= _bannerJsonArray.Count)
         {
-            _banneScrollRect.StopMovement();
+            _bannerScrollRect.StopMovement();
         }
         else
         {
-            isMoveing = true;
+            isMoving = true;
 
             Vector3 vec = _bannerWarp.getLocalPositionByIndex(bannerCurIndex + index);
 
@@ -715,9 +715,9 @@ public class MusicLibraryPanel : MonoBehaviour {
             totalTime = 3f;
             _bannerWarp.content.DOAnchorPosX(-vec.x, 0.5f).OnComplete(delegate ()
             {
-                _banneScrollRect.StopMovement();
+                _bannerScrollRect.StopMovement();
                 this.bannerCurIndex += index;
-                isMoveing = false;
+                isMoving = false;
             }).SetAutoKill(true);
         }
 

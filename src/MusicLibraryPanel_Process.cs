@@ -46,12 +46,12 @@ public class MusicLibraryPanel_Process : MonoBehaviour
     
     float moveOffset = Screen.width / 30;
     
-    bool isMoveing = false;
+    bool isMoving = false;
 
     float preScrollLocation = 0;
     UIWarpContent _bannerWarp;
 
-    ScrollRect _banneScrollRect;
+    ScrollRect _bannerScrollRect;
 
     float totalTime = 3f;
 
@@ -323,13 +323,13 @@ public class MusicLibraryPanel_Process : MonoBehaviour
 
             _bannerWarp = outObj.GetComponent<UIWarpContent>();
             
-            _banneScrollRect = outObj.GetComponent<ScrollRect>();
+            _bannerScrollRect = outObj.GetComponent<ScrollRect>();
 
             _bannerWarp.viewCount = _bannerJsonArray.Count;
             _bannerWarp.isNotReuse = true;
             _bannerWarp.onValueChange = delegate (Vector2 vector2)
             {
-                if (!isMoveing)
+                if (!isMoving)
                 {
                     float moveValue = (scrollContentWidth * vector2.x) - preScrollLocation;
                     if (moveValue > moveOffset)
@@ -668,11 +668,11 @@ public class MusicLibraryPanel_Process : MonoBehaviour
     {
         if(bannerCurIndex + index<0 || bannerCurIndex + index >= _bannerJsonArray.Count)
         {
-            _banneScrollRect.StopMovement();
+            _bannerScrollRect.StopMovement();
             return;
         }
 
-        isMoveing = true;
+        isMoving = true;
         Vector3 vector3 = _bannerWarp.getLocalPositionByIndex(bannerCurIndex + index);
         
         _bannerToggles[bannerCurIndex + index].isOn = true;
@@ -682,11 +682,11 @@ public class MusicLibraryPanel_Process : MonoBehaviour
         _bannerWarp.content.DOAnchorPosX(-vector3.x, 0.5f)
             .OnComplete(delegate ()
             {
-                _banneScrollRect.StopMovement();
+                _bannerScrollRect.StopMovement();
 
                 bannerCurIndex += index;
 
-                isMoveing = false;
+                isMoving = false;
     }).SetAutoKill(true);
         string PanelProcess_string = "PanelProcess_string";
         try

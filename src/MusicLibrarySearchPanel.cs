@@ -140,10 +140,10 @@ public class MusicLibrarySearchPanel : MonoBehaviour
 			}
 		}
 
-		GameObject keywardChild = keywordPanelObj.getChildByName("0");
-		keywordObj = keywardChild;
+		GameObject keywordChild = keywordPanelObj.getChildByName("0");
+		keywordObj = keywordChild;
 
-		keywardChild.SetActive(false);
+		keywordChild.SetActive(false);
 
 		float panelWidth = keywordPanelObj.getContentRectSize().x;
 
@@ -172,38 +172,38 @@ public class MusicLibrarySearchPanel : MonoBehaviour
                 keywordObj.name = "0";
 
 				//绑定点击！
-				ClickListener.Get(keywordObj).onClick = onKeywordClcik;
+				ClickListener.Get(keywordObj).onClick = onKeywordClick;
 
 				totalCellWidth = cellWidth + spacingX;
 			}
 			else
 			{
-				GameObject keywardChildClone = GameObject.Instantiate(keywordObj);
-				keywardChildClone.layer = keywordObj.layer;
-				keywardChildClone.transform.SetParent(keywordPanelObj.transform, false);
+				GameObject keywordChildClone = GameObject.Instantiate(keywordObj);
+				keywordChildClone.layer = keywordObj.layer;
+				keywordChildClone.transform.SetParent(keywordPanelObj.transform, false);
 
-				Text cloneText = keywardChildClone.getChildByName("Text").GetComponent<Text>();
+				Text cloneText = keywordChildClone.getChildByName("Text").GetComponent<Text>();
 
 				cloneText.text = keyWord;
 
 				cellWidth = TextPanelExtend.GetPreferredWidthFontSize(cloneText,26) + 30;
 
-				keywardChildClone.setContentSizeX(cellWidth);
-				keywardChildClone.name = i.ToString();
+				keywordChildClone.setContentSizeX(cellWidth);
+				keywordChildClone.name = i.ToString();
 
                 //绑定点击！
-                ClickListener.Get(keywardChildClone).onClick = onKeywordClcik;
+                ClickListener.Get(keywordChildClone).onClick = onKeywordClick;
 
                 if (totalCellWidth + cellWidth > panelWidth)
 				{
 					totalCellWidth = 0;
 					curRow = curRow + cellHeight + spacingY;
-					keywardChildClone.setPosition(new Vector2(totalCellWidth, -curRow));
+					keywordChildClone.setPosition(new Vector2(totalCellWidth, -curRow));
 					totalCellWidth = cellWidth + spacingX;
 				}
 				else
 				{
-					keywardChildClone.setPosition(new Vector2(totalCellWidth, -curRow));
+					keywordChildClone.setPosition(new Vector2(totalCellWidth, -curRow));
 					totalCellWidth += cellWidth + spacingX;
 				}
 			}
@@ -296,12 +296,12 @@ public class MusicLibrarySearchPanel : MonoBehaviour
 
 	}
 
-	private void onKeywordClcik(GameObject go)
+	private void onKeywordClick(GameObject go)
 	{
 		// The chip's name is its index into the keyword array for the current type.
 		int i = int.Parse(go.name);
 
-		Debug.Log(" onKeywordClcik " + i);
+		Debug.Log(" onKeywordClick " + i);
 
 		string str = string.Empty;
 		if(curType == 0)

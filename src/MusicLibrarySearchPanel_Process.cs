@@ -108,7 +108,7 @@ public class MusicLibrarySearchPanel_Process : MonoBehaviour
         keywordObj.SetActive(false);
 
         float panelWidth = keywordPanelObj.getContentRectSize().x;
-        float itemWight = 0;
+        float itemWidth = 0;
         float lastX = 0;
         float lastY = 0;
         float space = 20;
@@ -129,11 +129,11 @@ public class MusicLibrarySearchPanel_Process : MonoBehaviour
             {
                 keywordObj.SetActive(true);
                 keywordText.text = text;
-                itemWight = keywordText.GetPreferredWidthFontSize(26) + 30;
-                keywordObj.setContentSizeX(itemWight);
+                itemWidth = keywordText.GetPreferredWidthFontSize(26) + 30;
+                keywordObj.setContentSizeX(itemWidth);
                 keywordObj.name = "0";
-                ClickListener.Get(keywordObj).onClick = PanelProcess_onKeywordClcik;
-                lastX = itemWight + space;
+                ClickListener.Get(keywordObj).onClick = PanelProcess_onKeywordClick;
+                lastX = itemWidth + space;
             }
             else
             {
@@ -142,21 +142,21 @@ public class MusicLibrarySearchPanel_Process : MonoBehaviour
                 go.transform.SetParent(keywordPanelObj.transform, false);
                 Text t = go.getChildByName("Text").GetComponent<Text>();
                 t.text = text;
-                itemWight = t.GetPreferredWidthFontSize(26) + 30;
-                go.setContentSizeX(itemWight);
+                itemWidth = t.GetPreferredWidthFontSize(26) + 30;
+                go.setContentSizeX(itemWidth);
                 go.name = i + "";
-                ClickListener.Get(go).onClick = PanelProcess_onKeywordClcik;
-                if (lastX + itemWight > panelWidth)
+                ClickListener.Get(go).onClick = PanelProcess_onKeywordClick;
+                if (lastX + itemWidth > panelWidth)
                 {
                     lastX = 0;
                     lastY += height + paddingY;
                     go.setPosition(new Vector2(lastX, -lastY));
-                    lastX = itemWight + space;
+                    lastX = itemWidth + space;
                 }
                 else
                 {
                     go.setPosition(new Vector2(lastX, -lastY));
-                    lastX += itemWight + space;
+                    lastX += itemWidth + space;
                 }
             }
             if (PanelProcess_Width == 785789237)
@@ -267,10 +267,10 @@ public class MusicLibrarySearchPanel_Process : MonoBehaviour
     }
 
     //热门关键词点击
-    void PanelProcess_onKeywordClcik(GameObject go)
+    void PanelProcess_onKeywordClick(GameObject go)
     {
         int index = int.Parse(go.name);//根据name获得搜索关键词的index
-        Debug.Log(" onKeywordClcik " + index);
+        Debug.Log(" onKeywordClick " + index);
         string key = string.Empty;
         if (curType == 0)
         {
