@@ -22,11 +22,11 @@ public class MusicLibraryPanel : MonoBehaviour {
     public GameObject scrollContent;
 
     public GameObject compilationsObj;
-    public GameObject scroresTitleObj;
+    public GameObject scoresTitleObj;
 
     public GameObject bannerObj;
 
-    public GameObject tabbarPannelObj;
+    public GameObject tabbarPanelObj;
 
     public Text titleText;
 
@@ -87,8 +87,8 @@ public class MusicLibraryPanel : MonoBehaviour {
         // Categories are also never loaded in this mode.
         if (Singleton<ApplicationData>.Instance.appleInReview)
         {
-            if (tabbarPannelObj != null)
-                tabbarPannelObj.SetActive(false);
+            if (tabbarPanelObj != null)
+                tabbarPanelObj.SetActive(false);
 
             uiWarpContent.gameObject.setPositionOffsetTop(100f);
 
@@ -404,11 +404,11 @@ public class MusicLibraryPanel : MonoBehaviour {
 
 
         // The title and collections blocks of the previous load are removed, so a tab switch does not pile them up.
-        foreach (GameObject old in scrollContent.getChildren()) if (old.name == scroresTitleObj.name + "(Clone)" || old.name == compilationsObj.name + "(Clone)") GameObject.Destroy(old);
-        GameObject scroresTitleClone = GameObject.Instantiate(scroresTitleObj);
-        scroresTitleClone.layer = scrollContent.layer;
-        scroresTitleClone.transform.SetParent(scrollContent.transform, false);
-        scroresTitleClone.setPosition(new Vector2(0, titleMarginTop2));
+        foreach (GameObject old in scrollContent.getChildren()) if (old.name == scoresTitleObj.name + "(Clone)" || old.name == compilationsObj.name + "(Clone)") GameObject.Destroy(old);
+        GameObject scoresTitleClone = GameObject.Instantiate(scoresTitleObj);
+        scoresTitleClone.layer = scrollContent.layer;
+        scoresTitleClone.transform.SetParent(scrollContent.transform, false);
+        scoresTitleClone.setPosition(new Vector2(0, titleMarginTop2));
         //判断是否有compilations
         if (compilationsheight != 0)
         {
@@ -513,7 +513,7 @@ public class MusicLibraryPanel : MonoBehaviour {
         }
         else
         {
-            scroresTitleClone.getChildByName("Line").SetActive(false);
+            scoresTitleClone.getChildByName("Line").SetActive(false);
         }
 
 	}

@@ -28,11 +28,11 @@ public class MusicLibraryPanel_Process : MonoBehaviour
 
     public GameObject compilationsObj;
     
-    public GameObject scroresTitleObj;
+    public GameObject scoresTitleObj;
 
     public GameObject bannerObj;
 
-    public GameObject tabbarPannelObj;
+    public GameObject tabbarPanelObj;
 
     bool isLoading = false;
 
@@ -79,9 +79,9 @@ public class MusicLibraryPanel_Process : MonoBehaviour
 
         if (Singleton<ApplicationData>.Instance.appleInReview)
         {
-            if(tabbarPannelObj != null)
+            if(tabbarPanelObj != null)
             {
-                tabbarPannelObj.SetActive(false);
+                tabbarPanelObj.SetActive(false);
             }
 
             uiWarpContent.gameObject.setPositionOffsetTop(100);
@@ -399,8 +399,8 @@ public class MusicLibraryPanel_Process : MonoBehaviour
         }
 
         // The title and collections blocks of the previous load are removed, so a tab switch does not pile them up.
-        foreach (GameObject old in scrollContent.getChildren()) if (old.name == scroresTitleObj.name + "(Clone)" || old.name == compilationsObj.name + "(Clone)") GameObject.Destroy(old);
-        GameObject outObj2 = GameObject.Instantiate(scroresTitleObj) as GameObject;
+        foreach (GameObject old in scrollContent.getChildren()) if (old.name == scoresTitleObj.name + "(Clone)" || old.name == compilationsObj.name + "(Clone)") GameObject.Destroy(old);
+        GameObject outObj2 = GameObject.Instantiate(scoresTitleObj) as GameObject;
         outObj2.layer = scrollContent.layer;
         outObj2.transform.SetParent(scrollContent.transform, false);
         outObj2.setPosition(new Vector2(0, itemPos));
