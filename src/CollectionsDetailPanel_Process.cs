@@ -90,13 +90,13 @@ public class CollectionsDetailPanel_Process : BasePanel
                 _vipMarkObj.SetActive(true);
             }
 
-            string cover = (string)listData[index]["cover"];
+            string cover = listData[index]["cover"];
             Singleton<ImageLoader>.Instance.LoadImage(cover, _bgImage);
 
-            _titleText.text = (string)listData[index]["name"];
-            _authorNameText.text = (string)listData[index]["author"];
+            _titleText.text = listData[index]["name"];
+            _authorNameText.text = listData[index]["author"];
 
-            _playCountText.text = (string)listData[index]["hot"];
+            _playCountText.text = listData[index]["hot"];
             float _valueTextWidth = _playCountText.GetPreferredWidthFontSize(24) + 10;
             _playCountText.gameObject.setContentSizeX(_valueTextWidth);
 
@@ -122,7 +122,7 @@ public class CollectionsDetailPanel_Process : BasePanel
                 PanelManager.Instance.ShowPanle(UIName.ToastPanel, null, 1);
                 var parameters = new System.Collections.Generic.Dictionary<string, string>();
                 parameters["like_type"] = 1.ToString();
-                parameters["item_id"] = (string)listData[index]["_id"];
+                parameters["item_id"] = listData[index]["_id"];
 
                 APIRequest.Create(string.Empty).Send(HTTPMethods.Get, "like/like/", parameters, (request, success, text) =>
                 {
@@ -233,8 +233,8 @@ public class CollectionsDetailPanel_Process : BasePanel
                 if (error == 0)
                 {
                    
-                    totalCount = (int)jsonNode["paging"]["total"];
-                    curPage = (int)jsonNode["paging"]["page"];
+                    totalCount = jsonNode["paging"]["total"];
+                    curPage = jsonNode["paging"]["page"];
                     if (curPage > 0)
                     {
                         loadMoreData(jsonNode["data"]["score_ids"].AsArray);
@@ -246,7 +246,7 @@ public class CollectionsDetailPanel_Process : BasePanel
                     }
 
                     Singleton<ImageLoader>.Instance.LoadImage((string)jsonNode["data"]["cover"], collectionImage);
-                    collectionNameText.text = (string)jsonNode["data"]["name"];
+                    collectionNameText.text = jsonNode["data"]["name"];
                     artNameText.text = "艺术家：" + (string)jsonNode["data"]["author"];
                     typeText.text = "分类：" + (string)jsonNode["data"]["category"];
                     playCountText.text = "演奏：" + (string)jsonNode["data"]["hot"];

@@ -280,7 +280,7 @@ public class MusicLibraryPanel_Process : MonoBehaviour
 
         if (isHome && _bannerJsonArray.Count > 0)
         {
-            GameObject outObj = GameObject.Instantiate(bannerObj) as GameObject;
+            GameObject outObj = GameObject.Instantiate(bannerObj);
 
             outObj.layer = scrollContent.layer;
             outObj.transform.SetParent(scrollContent.transform, false);
@@ -302,7 +302,7 @@ public class MusicLibraryPanel_Process : MonoBehaviour
 
             for (int i=0;i<_bannerJsonArray.Count-1;i++)
             {
-                GameObject copyObj = GameObject.Instantiate(toggleInitObj) as GameObject;
+                GameObject copyObj = GameObject.Instantiate(toggleInitObj);
                 copyObj.layer = toggleInitObj.layer;
                 copyObj.transform.SetParent(toggleInitObj.getParent().transform, false);
 
@@ -400,14 +400,14 @@ public class MusicLibraryPanel_Process : MonoBehaviour
 
         // The title and collections blocks of the previous load are removed, so a tab switch does not pile them up.
         foreach (GameObject old in scrollContent.getChildren()) if (old.name == scoresTitleObj.name + "(Clone)" || old.name == compilationsObj.name + "(Clone)") GameObject.Destroy(old);
-        GameObject outObj2 = GameObject.Instantiate(scoresTitleObj) as GameObject;
+        GameObject outObj2 = GameObject.Instantiate(scoresTitleObj);
         outObj2.layer = scrollContent.layer;
         outObj2.transform.SetParent(scrollContent.transform, false);
         outObj2.setPosition(new Vector2(0, itemPos));
 
         if (height != 0)
         {
-            GameObject outObj1 = GameObject.Instantiate(compilationsObj) as GameObject;
+            GameObject outObj1 = GameObject.Instantiate(compilationsObj);
             outObj1.layer = scrollContent.layer;
             outObj1.transform.SetParent(scrollContent.transform, false);
             outObj1.setPosition(new Vector2(0, topOffset));

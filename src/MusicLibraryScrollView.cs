@@ -78,7 +78,7 @@ public class MusicLibraryScrollView : MonoBehaviour
 
                 string name = go.name;
                 int index = int.Parse(name);
-                string _id = (string)listData[index]["_id"];
+                string _id = listData[index]["_id"];
 
                 if (curType == 0)
                 //收藏曲谱详情
@@ -93,7 +93,7 @@ public class MusicLibraryScrollView : MonoBehaviour
                         PanelManager.Instance.ShowPanleWithAnim(UIName.SigninPanel);
                     }
                     else {
-                        string ralvebexUrl = (string)listData[index]["ralvebex"];
+                        string ralvebexUrl = listData[index]["ralvebex"];
                         JSONNode jsonNode = listData[index];
 
                         if (PlatformUtil.isAndroid() && Singleton<ApplicationData>.Instance.android_audio_delay == -1)
@@ -141,13 +141,13 @@ public class MusicLibraryScrollView : MonoBehaviour
 				vipMark.SetActive (true);
 			}
             
-			string coverUrl = (string)listData[index]["cover"];
+			string coverUrl = listData[index]["cover"];
 			Singleton<ImageLoader>.Instance.LoadImage(coverUrl, imageView, false);
 
             if (curType == 0)
             {//收藏曲谱
                 Text title = GameObjectPanelExtend.getChildByName(go, "Text").GetComponent<Text>();
-                title.text = (string)listData[index]["name"];
+                title.text = listData[index]["name"];
                 
 
             }
@@ -164,10 +164,10 @@ public class MusicLibraryScrollView : MonoBehaviour
                 }
               
 
-                header.text = (string)listData[index]["name"];
-                author.text = (string)listData[index]["author"];
+                header.text = listData[index]["name"];
+                author.text = listData[index]["author"];
 
-                playcount.text = (string)listData[index]["hot"];
+                playcount.text = listData[index]["hot"];
                 float w = playcount.GetPreferredWidthFontSize(24) + 10;
                 playcount.gameObject.setContentSizeX(w);
 
@@ -195,7 +195,7 @@ public class MusicLibraryScrollView : MonoBehaviour
 
                         var parameters = new Dictionary<string, string>();
                         parameters ["like_type"] = (1).ToString();
-                        parameters ["item_id"] = (string) listData [index]["_id"];
+                        parameters ["item_id"] = listData [index]["_id"];
                         APIRequest.Create(string.Empty)
                             .Send(HTTPMethods.Get, "like/like/", parameters, delegate (APIRequest request,
                                     bool success, string text) {

@@ -124,7 +124,7 @@ public class MusicLibrarySearchPanel_Process : MonoBehaviour
         }
         for (int i = 0; jsonArray != null && i < jsonArray.Count; i++)
         {
-            string text = (string)jsonArray[i]["text"];
+            string text = jsonArray[i]["text"];
             if (i == 0)
             {
                 keywordObj.SetActive(true);
@@ -137,7 +137,7 @@ public class MusicLibrarySearchPanel_Process : MonoBehaviour
             }
             else
             {
-                GameObject go = (GameObject)GameObject.Instantiate(keywordObj);
+                GameObject go = GameObject.Instantiate(keywordObj);
                 go.layer = keywordObj.layer;
                 go.transform.SetParent(keywordPanelObj.transform, false);
                 Text t = go.getChildByName("Text").GetComponent<Text>();
@@ -274,11 +274,11 @@ public class MusicLibrarySearchPanel_Process : MonoBehaviour
         string key = string.Empty;
         if (curType == 0)
         {
-            key = (string)collectionsKeywordArray[index]["text"];
+            key = collectionsKeywordArray[index]["text"];
         }
         else
         {
-            key = (string)scoresKeywordArray[index]["text"];
+            key = scoresKeywordArray[index]["text"];
         }
         curPage = 0;
         this.inputField.text = key;
