@@ -77,7 +77,7 @@ public class MusicLibraryListPanel : BasePanel
 
         PanelManager.Instance.ShowPanle(UIName.ToastPanel, null, 1);
 
-        APIRequest req = APIRequest.Create(string.Empty)
+        APIRequest.Create(string.Empty)
              .Send(HTTPMethods.Get, reqStr, param, (APIRequest request, bool success, string text) =>
              {
                  // Cleared on every reply, including failures, so the scroll view can request
