@@ -526,7 +526,7 @@ public class DancingBallScene : MonoBehaviour
 	/// </summary>
 	void Awake(){
 		instace = this;
-		Application.targetFrameRate = (int)60;
+		Application.targetFrameRate = 60;
 		InitResource ();
 		InitAction ();
 		startPos = this.ball.position;

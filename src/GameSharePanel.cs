@@ -83,12 +83,12 @@ public class GameSharePanel : BasePanel {
 
     IEnumerator shareCurou() {
         var savePath = Application.persistentDataPath + "/share.png";
-        Texture2D tex = new Texture2D((int)Screen.width, (int)Screen.height, TextureFormat.RGB24, false);
+        Texture2D tex = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
         //隐藏不管UI
         againBtn.gameObject.SetActive(false);
         shareBtn.gameObject.SetActive(false);
         yield return new WaitForEndOfFrame();
-        tex.ReadPixels(new Rect(0, 0, (int)Screen.width, (int)Screen.height), 0, 0);
+        tex.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
         //显示
         againBtn.gameObject.SetActive(true);
         shareBtn.gameObject.SetActive(true);

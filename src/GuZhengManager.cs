@@ -469,7 +469,7 @@ public class GuZhengManager : MonoBehaviour
     /// </summary>
     public GameObject CreateGameObject(GameObject fretGameObj)
     {
-        GameObject fretObj = (GameObject)GameObject.Instantiate(fretGameObj);
+        GameObject fretObj = GameObject.Instantiate(fretGameObj);
         fretObj.transform.localPosition = new Vector3(0, 0f, 0f);
         fretObj.transform.localRotation = Quaternion.identity;
         fretObj.transform.localScale = Vector3.one;

@@ -34,7 +34,7 @@ public class Scaling : MonoBehaviour, IPointerDownHandler, IDragHandler
         magnification.onValueChanged.AddListener(onSliderValueChange);
         SizeScrollbar = shapeHints.transform.Find("NoticeBoard").Find("Harpsichords").Find("SizeScrollbar").GetComponent<Scrollbar>();
         centre = transform.Find("Centre").GetComponent<Image>();
-        canvasl = new Vector2((float)ScreenResolution.width, (float)ScreenResolution.height);
+        canvasl = new Vector2(ScreenResolution.width, ScreenResolution.height);
         noticeBoard.transform.GetComponent<RectTransform>().sizeDelta = new Vector2(canvasl.x, noticeBoard.transform.GetComponent<RectTransform>().sizeDelta.y);
         harpsichord.sizeDelta = new Vector2(canvasl.x, harpsichord.sizeDelta.y);
 
