@@ -244,10 +244,8 @@ public class GuZhengTouch : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
 
     int SubStrigIndex(string stringName)
     {
-        int indexInt;
         string indexStr = stringName.Substring(13);
-        indexInt = int.Parse(indexStr);
-        return indexInt;
+        return int.Parse(indexStr);
     }
 
 }

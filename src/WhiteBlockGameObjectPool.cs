@@ -77,8 +77,7 @@ public class WhiteBlockGameObjectPool : MonoBehaviour
         {
             if (gameObjPoolDic[objType].Count != 0)
             {
-                List<GameObject> whiteBolckList = new List<GameObject>();
-                whiteBolckList = gameObjPoolDic[objType];
+                List<GameObject> whiteBolckList = gameObjPoolDic[objType];
                 // Takes the front object and reactivates it before removing it. RemoveAt(0) shifts
                 // the remaining entries down.
                 gameObj = whiteBolckList[0];
