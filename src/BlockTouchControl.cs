@@ -147,17 +147,17 @@ public class BlockTouchControl : MonoBehaviour,IPointerEnterHandler,IPointerUpHa
 
     private void DownPlayMIDI() {
         if(isDown) {
-            int[] dymaics = null;
+            int[] dynamics = null;
             int[] nodes = null;
-            if(WhiteBlockGameManager.panelManager.dymaicDic.ContainsKey(transform.gameObject)) {
-                dymaics = WhiteBlockGameManager.panelManager.dymaicDic[transform.gameObject];
-                WhiteBlockGameManager.panelManager.dymaicDic.Remove(transform.gameObject);
+            if(WhiteBlockGameManager.panelManager.dynamicDic.ContainsKey(transform.gameObject)) {
+                dynamics = WhiteBlockGameManager.panelManager.dynamicDic[transform.gameObject];
+                WhiteBlockGameManager.panelManager.dynamicDic.Remove(transform.gameObject);
             }
             if(WhiteBlockGameManager.panelManager.blockIndexDic.ContainsKey(transform.gameObject)) {
                 nodes = WhiteBlockGameManager.panelManager.blockIndexDic[transform.gameObject];
                 WhiteBlockGameManager.panelManager.blockIndexDic.Remove(transform.gameObject);
             }
-            MIDIToolbox.MidiToolbox.midiToolbox_playNode(nodes,dymaics,0,0);
+            MIDIToolbox.MidiToolbox.midiToolbox_playNode(nodes,dynamics,0,0);
             isEnter = false;
             isDown = false;
         }
@@ -168,14 +168,14 @@ public class BlockTouchControl : MonoBehaviour,IPointerEnterHandler,IPointerUpHa
             int length = WhiteBlockGameManager.panelManager.blockIndexDic[transform.gameObject].Length;//当前音符按下音高数量
             int[] nodes = new int[length];
             //声明一个数组来存放当前音符按下的音符下表
-            int[] dymaics = WhiteBlockGameManager.panelManager.dymaicDic[transform.gameObject];
+            int[] dynamics = WhiteBlockGameManager.panelManager.dynamicDic[transform.gameObject];
             nodes = WhiteBlockGameManager.panelManager.blockIndexDic[transform.gameObject];
             Debug.Log(nodes.Length);
-            MIDIToolbox.MidiToolbox.midiToolbox_playNode(nodes,dymaics,0,0);
+            MIDIToolbox.MidiToolbox.midiToolbox_playNode(nodes,dynamics,0,0);
             isEnter = false;
             Debug.LogError("enter播放midi");
             WhiteBlockGameManager.panelManager.blockIndexDic.Remove(transform.gameObject);
-            WhiteBlockGameManager.panelManager.dymaicDic.Remove(transform.gameObject);
+            WhiteBlockGameManager.panelManager.dynamicDic.Remove(transform.gameObject);
         }
     }
 }

@@ -43,7 +43,7 @@ public class WhiteBlockGameManager : MonoBehaviour
     public int maxProPortionDura = 4;
     // 黑块 → 音高 / 力度
     public Dictionary<GameObject, int[]> blockIndexDic = new Dictionary<GameObject, int[]>();
-    public Dictionary<GameObject, int[]> dymaicDic = new Dictionary<GameObject, int[]>();
+    public Dictionary<GameObject, int[]> dynamicDic = new Dictionary<GameObject, int[]>();
     /// <summary>Seconds left of the current countdown.</summary>
     public float curTime;
     /// <summary>0 none, 1 the revive chance (4 s), 2 the countdown before the run goes on.</summary>
@@ -257,7 +257,7 @@ public class WhiteBlockGameManager : MonoBehaviour
         note.transform.Find("MoveBG").gameObject.SetActive(false);
         note.transform.Find("Text").gameObject.SetActive(false);
         blockIndexDic[note] = row.pitches;
-        dymaicDic[note] = row.velocities;
+        dynamicDic[note] = row.velocities;
         if (row.duration < maxProPortionDura) noteSliderIndexDic[rowObj] = row.duration;
         row.obj = rowObj;
     }
@@ -300,7 +300,7 @@ public class WhiteBlockGameManager : MonoBehaviour
         if (row.obj == null) return;
         GameObject note = row.obj.transform.Find("WhiteBlockNoteItem").gameObject;
         blockIndexDic.Remove(note);
-        dymaicDic.Remove(note);
+        dynamicDic.Remove(note);
         noteSliderIndexDic.Remove(row.obj);
         row.obj.name = "WhiteBlockBeatItem";
         WhiteBlockGameObjectPool.objPoolInstance.StoreObj("WhiteBlockBeat", row.obj);

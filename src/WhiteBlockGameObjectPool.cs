@@ -77,12 +77,12 @@ public class WhiteBlockGameObjectPool : MonoBehaviour
         {
             if (gameObjPoolDic[objType].Count != 0)
             {
-                List<GameObject> whiteBolckList = gameObjPoolDic[objType];
+                List<GameObject> whiteBlockList = gameObjPoolDic[objType];
                 // Takes the front object and reactivates it before removing it. RemoveAt(0) shifts
                 // the remaining entries down.
-                gameObj = whiteBolckList[0];
+                gameObj = whiteBlockList[0];
                 gameObj.SetActive(true);
-                whiteBolckList.RemoveAt(0);
+                whiteBlockList.RemoveAt(0);
                 // The actions callback runs only on reused objects. A freshly built object gets
                 // only what funcs does to it.
                 if (actions != null)

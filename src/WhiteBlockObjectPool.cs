@@ -14,41 +14,41 @@ public class WhiteBlockObjectPool : MonoBehaviour
     public List<GameObject> objPool = new List<GameObject>();
     public bool isMove = true;
     public int maxPoolNum = 40;
-    public static WhiteBlockObjectPool objectPoolinstance;
+    public static WhiteBlockObjectPool objectPoolInstance;
     private void Awake()
     {
-        objectPoolinstance = this;
+        objectPoolInstance = this;
     }
     public static WhiteBlockObjectPool GetInstance
     {
         get
         {
-            return objectPoolinstance;
+            return objectPoolInstance;
         }
         set
         {
-            objectPoolinstance = value;
+            objectPoolInstance = value;
         }
     }
 
     public GameObject GetObj(GameObject obj, Transform parentTrans)
     {
-        GameObject whblObj;
+        GameObject beatObj;
         // With an empty pool a new copy of obj is returned. Otherwise the front object is
         // reactivated and removed. Either way it is placed under parentTrans with a reset transform.
         if (objPool.Count == 0)
         {
-            whblObj = Instantiate(obj);
-            SetObjectParent(whblObj, parentTrans);
-            return whblObj;
+            beatObj = Instantiate(obj);
+            SetObjectParent(beatObj, parentTrans);
+            return beatObj;
         }
         else
         {
-            whblObj = objPool[0];
-            whblObj.SetActive(true);
+            beatObj = objPool[0];
+            beatObj.SetActive(true);
             objPool.RemoveAt(0);
-            SetObjectParent(whblObj, parentTrans);
-            return whblObj;
+            SetObjectParent(beatObj, parentTrans);
+            return beatObj;
         }
     }
 
@@ -81,12 +81,12 @@ public class WhiteBlockObjectPool : MonoBehaviour
         GameObject beatItem = Resources.Load("AIGame/Prefabs/BeatItem") as GameObject;
         for (int i = 0; i < maxPoolNum; i++)
         {
-            GameObject hitLine = Instantiate(beatItem);
-            hitLine.transform.SetParent(transform);
-            hitLine.transform.localPosition = Vector3.zero;
-            hitLine.transform.localScale = Vector3.one;
-            hitLine.transform.localRotation = Quaternion.identity;
-            RecycleObject(hitLine);
+            GameObject beatObj = Instantiate(beatItem);
+            beatObj.transform.SetParent(transform);
+            beatObj.transform.localPosition = Vector3.zero;
+            beatObj.transform.localScale = Vector3.one;
+            beatObj.transform.localRotation = Quaternion.identity;
+            RecycleObject(beatObj);
         }
     }
 }
