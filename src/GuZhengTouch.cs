@@ -93,7 +93,7 @@ public class GuZhengTouch : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
 
     public void OnPointerEnter(PointerEventData eventData)
     {
-        Vector2 touPos = new Vector2();
+        Vector2 touchPos = new Vector2();
         Vector2 pos = eventData.position;
 
         string stringName;
@@ -104,17 +104,17 @@ public class GuZhengTouch : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
             transform.GetComponent<Image>().DOFade(0, 0.01f);
             transform.parent.GetComponent<Image>().color = new Color(69.0f / 255.0f, 49.0f / 255.0f, 23.0f / 255.0f, 1);
             stringName = transform.parent.parent.name;
-            rightTouchStringIndex = SubStrigIndex(stringName);
+            rightTouchStringIndex = SubStringIndex(stringName);
         }
         else
         {
 
             Transform selfEffect = transform.parent.parent.Find("LeftEffect");
             selfEffect.SetAsFirstSibling();
-            bool  result = RectTransformUtility.ScreenPointToLocalPointInRectangle(GameObject.Find("Canvas").GetComponent<RectTransform>(), pos, eventData.enterEventCamera, out touPos);
+            bool  result = RectTransformUtility.ScreenPointToLocalPointInRectangle(GameObject.Find("Canvas").GetComponent<RectTransform>(), pos, eventData.enterEventCamera, out touchPos);
             if (result)
             {
-                selfEffect.localPosition = new Vector3(touPos.x, 0, 0);
+                selfEffect.localPosition = new Vector3(touchPos.x, 0, 0);
                 selfEffect.GetComponent<Image>().DOFade(1, 0.2f);
             }
             numText = transform.parent.parent.Find("NumBG/NumText").GetComponent<Text>();
@@ -128,7 +128,7 @@ public class GuZhengTouch : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
             else
                 wellObj.SetActive(true);
             stringName = transform.parent.parent.name;
-            leftTouchStringIndex = SubStrigIndex(stringName);
+            leftTouchStringIndex = SubStringIndex(stringName);
             GuZhengManager.panelManager.leftTouchStringIndex = leftTouchStringIndex;
         }
 
@@ -171,15 +171,15 @@ public class GuZhengTouch : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
     public void OnPointerDown(PointerEventData eventData)
     {
         Vector2 pos = eventData.position;
-        Vector2 touPos = new Vector2();
+        Vector2 touchPos = new Vector2();
         if (transform.name.Contains("LeftTouch"))
         {
             Transform selfEffect = transform.parent.parent.Find("LeftEffect");
             selfEffect.SetAsFirstSibling();
-            bool result = RectTransformUtility.ScreenPointToLocalPointInRectangle(GameObject.Find("Canvas").GetComponent<RectTransform>(), pos, eventData.enterEventCamera, out touPos);
+            bool result = RectTransformUtility.ScreenPointToLocalPointInRectangle(GameObject.Find("Canvas").GetComponent<RectTransform>(), pos, eventData.enterEventCamera, out touchPos);
             if (result) 
             {
-                selfEffect.localPosition = new Vector3(touPos.x, 0, 0);
+                selfEffect.localPosition = new Vector3(touchPos.x, 0, 0);
                 selfEffect.GetComponent<Image>().DOFade(1, 0.2f);
             }
             numText = transform.parent.parent.Find("NumBG/NumText").GetComponent<Text>();
@@ -192,14 +192,14 @@ public class GuZhengTouch : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
             else
                 wellObj.SetActive(true);
             string stringName = transform.parent.parent.name;
-            leftTouchStringIndex = SubStrigIndex(stringName);
+            leftTouchStringIndex = SubStringIndex(stringName);
             GuZhengManager.panelManager.leftTouchStringIndex = leftTouchStringIndex;
         }
         else
         {
             string stringName;
             stringName = transform.parent.parent.name;
-            rightTouchStringIndex = SubStrigIndex(stringName);
+            rightTouchStringIndex = SubStringIndex(stringName);
             transform.parent.GetComponent<Image>().color = new Color(69.0f / 255.0f, 49.0f / 255.0f, 23.0f / 255.0f, 1);
             transform.GetComponent<Image>().DOFade(0, 0.01f);
             Debug.LogError(rightTouchStringIndex);
@@ -242,7 +242,7 @@ public class GuZhengTouch : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
         }
     }
 
-    int SubStrigIndex(string stringName)
+    int SubStringIndex(string stringName)
     {
         string indexStr = stringName.Substring(13);
         return int.Parse(indexStr);
