@@ -189,7 +189,7 @@ public class DancingBallScene : MonoBehaviour
 
 	public List<BeatStruct> beatList;
 
-	public static DancingBallScene instace = null;
+	public static DancingBallScene instance = null;
 	public int gameLevel;
 	public int trackNum = 0;
 	public int nextGameLevelLock;
@@ -525,7 +525,7 @@ public class DancingBallScene : MonoBehaviour
 	/// remembers the ball's scene position as the start of every run and opens level selection.
 	/// </summary>
 	void Awake(){
-		instace = this;
+		instance = this;
 		Application.targetFrameRate = 60;
 		InitResource ();
 		InitAction ();
@@ -1067,7 +1067,7 @@ public class DancingBallScene : MonoBehaviour
 	/// </summary>
 	void CheckNextPointBrickAnim(){
 		if (nextPointBrick != null) {			
-			var dis = GetDisTanceIgnoreY (this.ball.position, this.nextPointBrick.pos);
+			var dis = GetDistanceIgnoreY (this.ball.position, this.nextPointBrick.pos);
 			if (dis <= 3f && nextPointBrick.index >= roadIndex) {
 				if (nextPointBrick.anchorObj != null) {
 					if(!nextPointBrick.anchorObj.activeSelf){
@@ -1240,7 +1240,7 @@ public class DancingBallScene : MonoBehaviour
 					// units in 0.15 s gives 4 per second. Heading and speed snap back once
 					// correctTime runs out.
 					this.correctTime = (1f / this.moveSpeed) * (this.roadIndex + 2) - currentTime;
-					var dis = GetDisTanceIgnoreY (this.nextBrick.pos, this.ball.position);
+					var dis = GetDistanceIgnoreY (this.nextBrick.pos, this.ball.position);
 					this.currentDir = GetDirIgnoreY (this.ball.position, this.nextBrick.pos);
 					this.realSpeed = dis / correctTime;
 					needCorrect = true;
@@ -1301,7 +1301,7 @@ public class DancingBallScene : MonoBehaviour
 			// Being more than 1.05 units from the brick's centre horizontally counts as a fall.
 			// Reaching a gap brick without an active jump also ends the run, and so does reaching
 			// a step-up brick while the ball is still below it.
-			if (GetDisTanceIgnoreY (ball.position, this.currentBrick.pos) > 1.05f) {//普通掉下去了
+			if (GetDistanceIgnoreY (ball.position, this.currentBrick.pos) > 1.05f) {//普通掉下去了
 				this.moveType = 2;
 			} else if (this.currentBrick.roadType == 3 && !canJump) {//跳跃失败了
 				this.moveType = 2;
@@ -1325,7 +1325,7 @@ public class DancingBallScene : MonoBehaviour
 	/// <summary>
 	/// Horizontal distance only, so jumps and steps do not affect grading or the fall checks.
 	/// </summary>
-	float GetDisTanceIgnoreY(Vector3 p1,Vector3 p2){
+	float GetDistanceIgnoreY(Vector3 p1,Vector3 p2){
 		p1.y = 0;
 		p2.y = 0;
 		return Vector3.Distance (p1,p2);
@@ -1346,7 +1346,7 @@ public class DancingBallScene : MonoBehaviour
 		// Grades a tap by the ball's horizontal distance from the brick's centre: up to 0.2 is
 		// perfect, up to 0.35 is good. Beyond that, only the miss effect plays and no counter
 		// changes.
-		var dis = GetDisTanceIgnoreY(brick.pos,ballPos);
+		var dis = GetDistanceIgnoreY(brick.pos,ballPos);
 
 		// On a straight brick, or when a step down is next, a tap that leaves the ball facing
 		// sideways or backwards counts as poor.
@@ -1411,7 +1411,7 @@ public class DancingBallScene : MonoBehaviour
 		// stays set.
 		var realSpeed = this.moveSpeed * currentTimeScaleN;
 		if (moveType == 1) {//已经在游戏中了
-			if (nextPointBrick != null && responseTime * realSpeed > GetDisTanceIgnoreY(this.ball.position,nextPointBrick.pos) && currentBrick != null && currentBrick.index != nextPointBrick.index && hasCorrectBrick == null) {
+			if (nextPointBrick != null && responseTime * realSpeed > GetDistanceIgnoreY(this.ball.position,nextPointBrick.pos) && currentBrick != null && currentBrick.index != nextPointBrick.index && hasCorrectBrick == null) {
 				return false;
 			}
 			if (this.currentBrick != null && this.lastClickIndex == this.currentBrick.index) {
@@ -1529,7 +1529,7 @@ public class DancingBallScene : MonoBehaviour
 			roadIndex = this.currentBrick.index;
 			lastBrick = null;
 			restartTimes++;
-			StartCoroutine (CountTimeCouru ());
+			StartCoroutine (CountTimeCoroutine ());
 		}
 	}
 	/// <summary>
@@ -1537,7 +1537,7 @@ public class DancingBallScene : MonoBehaviour
 	/// jumps to the position within the current lap, with one score length subtracted for each
 	/// finished lap.
 	/// </summary>
-	private IEnumerator CountTimeCouru(){
+	private IEnumerator CountTimeCoroutine(){
 		float totalTime = 3;
 		overPanel.gameObject.SetActive (false);
 		countTimePanel.gameObject.SetActive (true);
@@ -1558,7 +1558,7 @@ public class DancingBallScene : MonoBehaviour
 		moveType = 1;
 		lastClickIndex = -1;
 	}
-	void GetGoOnMiDITime(){
+	void GetGoOnMidiTime(){
 		
 	}
 	/// <summary>
@@ -1576,7 +1576,7 @@ public class DancingBallScene : MonoBehaviour
 	/// </summary>
 	public void OnGoOnBtnClick(){
 		overPanel.gameObject.SetActive (false);
-		StartCoroutine (CountTimeCouru ());
+		StartCoroutine (CountTimeCoroutine ());
 	}
 	/// <summary>
 	/// 再次开始游戏

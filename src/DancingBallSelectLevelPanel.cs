@@ -2,7 +2,7 @@
  * Lists the ball-game levels and starts a chosen one. Each time the panel is enabled, it posts the
  * user's UID and the scene's current gameId to the ranking endpoint. It keeps a reply with error 0
  * in jsonNode and fills list items from the reply's "data" array through OnInitializeItem. Clicking
- * an unlocked item copies that level's settings onto DancingBallScene.instace and downloads the
+ * an unlocked item copies that level's settings onto DancingBallScene.instance and downloads the
  * level's beat file; the file's local path is then passed to the scene's Init. A loading toast
  * covers both requests.
  */
@@ -38,7 +38,7 @@ public class DancingBallSelectLevelPanel : MonoBehaviour
         //获取游戏信息
         Dictionary<string, string> p = new Dictionary<string, string>();
         p.Add("god", Singleton<UserHelper>.Instance.UID);
-        p.Add("pid", DancingBallScene.instace.gameId);
+        p.Add("pid", DancingBallScene.instance.gameId);
 
         PanelManager.Instance.ShowPanle(UIName.ToastPanel, this.GetComponentInParent<Canvas>().gameObject, 1, "加载中...");
         APIRequest.Create(string.Empty).Send(HTTPMethods.Post, "ranking/get_info/", p, delegate (APIRequest apiRequest, bool isSuccess, string responseText)
@@ -115,26 +115,26 @@ public class DancingBallSelectLevelPanel : MonoBehaviour
                 return;
             }
             //游戏弹珠环境
-            DancingBallScene.instace.InitEnvironmentType(jsonNode["data"][index]["environment_type"]);
+            DancingBallScene.instance.InitEnvironmentType(jsonNode["data"][index]["environment_type"]);
             //游戏bgt地址
             DownloadRalvebex(jsonNode["data"][index]["score"][0]["ralvebex"]);
             //游戏track
-            DancingBallScene.instace.trackNum = jsonNode["data"][index]["score"][0][".track_index"].AsInt;
+            DancingBallScene.instance.trackNum = jsonNode["data"][index]["score"][0][".track_index"].AsInt;
             //游戏名,gameid,level
-            DancingBallScene.instace.gameName = jsonNode["data"][index]["name"];
+            DancingBallScene.instance.gameName = jsonNode["data"][index]["name"];
             // The chosen level's pid replaces the scene's gameId, which the next OnEnable sends to
             // the server.
-            DancingBallScene.instace.gameId = jsonNode["data"][index]["pid"];
+            DancingBallScene.instance.gameId = jsonNode["data"][index]["pid"];
             // nextGameLevelLock then gets the following entry's clock, or -1 for the last level.
             // With 5 levels, index 4 gives -1 because 5 is not below the count.
-            DancingBallScene.instace.gameLevel = jsonNode["data"][index]["id"];
+            DancingBallScene.instance.gameLevel = jsonNode["data"][index]["id"];
             
 
             //下一个未解锁时间
             if (index + 1 < jsonNode["data"].AsArray.Count)
-                DancingBallScene.instace.nextGameLevelLock = jsonNode["data"][index+1]["clock"].AsInt;
+                DancingBallScene.instance.nextGameLevelLock = jsonNode["data"][index+1]["clock"].AsInt;
             else
-                DancingBallScene.instace.nextGameLevelLock = -1;
+                DancingBallScene.instance.nextGameLevelLock = -1;
         };
     }
 
@@ -147,8 +147,8 @@ public class DancingBallSelectLevelPanel : MonoBehaviour
             PanelManager.Instance.ClosePanel(UIName.ToastPanel);
             if (success)
             {
-                DancingBallScene.instace.ralvebexUrl = path;
-                DancingBallScene.instace.Init(path);
+                DancingBallScene.instance.ralvebexUrl = path;
+                DancingBallScene.instance.Init(path);
             }
             else
             {

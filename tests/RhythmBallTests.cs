@@ -36,7 +36,7 @@ public class RhythmBallTests
         Games.Enter(AIGameEntrance.enterRhythmBall, "DancingBall");
         InProcess.Assert(Engine.RunUntil(() => InProcess.Find(Canvas + "SelectLevelPanel/List/Viewport/Content/00") != null, 10), "levels");
         HostInput.Click(InProcess.Find(Canvas + "SelectLevelPanel/List/Viewport/Content/00"));
-        var scene = DancingBallScene.instace;
+        var scene = DancingBallScene.instance;
         InProcess.Assert(Engine.RunUntil(() => !scene.selectLevelPanel.activeSelf, 10), "level 1");
         Engine.RunFor(0.2);
         return scene;
