@@ -21,7 +21,7 @@ public class GameSharePanel : BasePanel {
     private Button againBtn;
     private Button shareBtn;
 
-    public static Action onAgainBtnCliclCall;
+    public static Action onAgainBtnClickCall;
 
     APIRequest req;
     void Awake() {
@@ -44,7 +44,7 @@ public class GameSharePanel : BasePanel {
             allTop.text = "全网最高分: " + (int)parameter[4];
             string url = (string)parameter[5];
             url = url.Replace("\"", string.Empty);
-            onAgainBtnCliclCall = (Action)parameter[6];
+            onAgainBtnClickCall = (Action)parameter[6];
             ImageLoader.Instance.LoadImage(url, qrImage, false);
         }
     }
@@ -71,9 +71,9 @@ public class GameSharePanel : BasePanel {
     }
 
     void againBtnClick() {
-        if (onAgainBtnCliclCall != null) {
-            onAgainBtnCliclCall();
-            onAgainBtnCliclCall = null;
+        if (onAgainBtnClickCall != null) {
+            onAgainBtnClickCall();
+            onAgainBtnClickCall = null;
         }
 
     }

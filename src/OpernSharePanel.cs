@@ -97,7 +97,7 @@ public class OpernSharePanel : MonoBehaviour {
         goodPercent = goodCount / total;
         exactlyPercent = exactlyCount / total;
         sumPercent = nicePercent + goodPercent + exactlyPercent;
-        float wurng = 1 - sumPercent;
+        float wrongPercent = 1 - sumPercent;
 
         Tween t1 = transform.DOScale(0.5f, 0.5f).From().SetEase(Ease.OutBounce).SetAutoKill();
         percentText.text = "...";
@@ -118,7 +118,7 @@ public class OpernSharePanel : MonoBehaviour {
         ((RectTransform)resultLineObj1.transform).DOSizeDelta(new Vector2(32, exactlyPercent * resultLineHeigth), 0.4f).SetDelay(0.5f);
         ((RectTransform)resultLineObj2.transform).DOSizeDelta(new Vector2(32, nicePercent * resultLineHeigth), 0.4f).SetDelay(0.7f);
         ((RectTransform)resultLineObj3.transform).DOSizeDelta(new Vector2(32, goodPercent * resultLineHeigth), 0.4f).SetDelay(0.9f);
-        ((RectTransform)resultLineObj4.transform).DOSizeDelta(new Vector2(32, wurng * resultLineHeigth), 0.4f).SetDelay(1.1f);
+        ((RectTransform)resultLineObj4.transform).DOSizeDelta(new Vector2(32, wrongPercent * resultLineHeigth), 0.4f).SetDelay(1.1f);
 
         resultNumText1.text = exactlyCount.ToString();
         resultNumText2.text = niceCount.ToString();
