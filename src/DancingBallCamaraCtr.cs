@@ -43,7 +43,7 @@ public class DancingBallCamaraCtr : MonoBehaviour
         updateMoveCamera = move;
     }
 
-    public void SetLookTTarget(Vector3 target)
+    public void SetLookTarget(Vector3 target)
     {
         lookTargetTrans.position = target;
     }

@@ -582,7 +582,7 @@ public class DancingBallScene : MonoBehaviour
 		showBox = 0;
 		ballCamera.transform.position = this.ball.position + Vector3.up * 15f;
 		this.ballCamera.transform.rotation = Quaternion.Euler(currentDir);
-		this.ballCamera.SetLookTTarget (Vector3.forward*3);
+		this.ballCamera.SetLookTarget (Vector3.forward*3);
 		if (environmentType == 1) {
 			ballPlan.SetActive (true);
 			waterObj.SetActive (false);
@@ -671,14 +671,14 @@ public class DancingBallScene : MonoBehaviour
 		if (roadArr.Count > 1) {
 			ballCamera.transform.position = ball.position + Vector3.up * 15;
 			this.ballCamera.transform.rotation = Quaternion.Euler(currentDir);
-			ballCamera.SetLookTTarget (roadArr [1] [0].dir*2 + roadArr [1] [0].pos);
+			ballCamera.SetLookTarget (roadArr [1] [0].dir*2 + roadArr [1] [0].pos);
 		}
 		GetStarRule ();
 		InitUI ();
 		// Creates the side-block collections before the createBrick calls below.
 		DancingBallScene.DownBrick.Init ();
 		if (roadArr.Count > 1) {
-			ballCamera.SetLookTTarget (roadArr [1] [0].dir*2 + roadArr [1] [0].pos);
+			ballCamera.SetLookTarget (roadArr [1] [0].dir*2 + roadArr [1] [0].pos);
 		}
 		if (allBrick.Count < createNum) {
 			createNum = allBrick.Count;
@@ -1100,21 +1100,21 @@ public class DancingBallScene : MonoBehaviour
 		// turn's heading. Near the end of roadArr, it looks ten units beyond the last brick.
 		if (currentBrick != null && currentBrick.roadIndex + 2 < roadArr.Count) {
 			if (roadArr [this.currentBrick.roadIndex + 2] [0].roadType >= 4) {
-				this.ballCamera.SetLookTTarget (roadArr [this.currentBrick.roadIndex + 2] [0].pos + 4 * CheckCameraRot ());
+				this.ballCamera.SetLookTarget (roadArr [this.currentBrick.roadIndex + 2] [0].pos + 4 * CheckCameraRot ());
 			} else {
 				if (this.currentBrick.roadIndex >= 0) {
 					if (roadArr [this.currentBrick.roadIndex + 1] [0].roadType >= 4 || roadArr [this.currentBrick.roadIndex] [0].roadType >= 4) {
-						this.ballCamera.SetLookTTarget (roadArr [this.currentBrick.roadIndex + 1] [0].pos + 6 * CheckCameraRot ());
+						this.ballCamera.SetLookTarget (roadArr [this.currentBrick.roadIndex + 1] [0].pos + 6 * CheckCameraRot ());
 					} else {
-						this.ballCamera.SetLookTTarget (roadArr [this.currentBrick.roadIndex + 2] [0].pos);
+						this.ballCamera.SetLookTarget (roadArr [this.currentBrick.roadIndex + 2] [0].pos);
 					}
 				} else {
-					this.ballCamera.SetLookTTarget (roadArr [this.currentBrick.roadIndex + 2] [0].pos);
+					this.ballCamera.SetLookTarget (roadArr [this.currentBrick.roadIndex + 2] [0].pos);
 				}
 			}
 		} else {
 			
-			this.ballCamera.SetLookTTarget (this.allBrick [this.allBrick.Count - 1].pos + this.allBrick [this.allBrick.Count - 1].dir * 10);
+			this.ballCamera.SetLookTarget (this.allBrick [this.allBrick.Count - 1].pos + this.allBrick [this.allBrick.Count - 1].dir * 10);
 		}
 		// The tile three behind the current one falls away.
 		if (lastBrick != null && (this.lastBrick.index - 2) >= 0) {
@@ -1606,7 +1606,7 @@ public class DancingBallScene : MonoBehaviour
 		if (roadArr.Count > 1) {
 			ballCamera.transform.position = ball.position + Vector3.up * 15;
 			this.ballCamera.transform.rotation = Quaternion.Euler(currentDir);
-			ballCamera.SetLookTTarget (roadArr [1] [0].dir*2 + roadArr [1] [0].pos);
+			ballCamera.SetLookTarget (roadArr [1] [0].dir*2 + roadArr [1] [0].pos);
 		}
 		if (showBox > 0) {
 			startBrick.transform.position = this.startPos;

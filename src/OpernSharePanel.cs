@@ -114,11 +114,11 @@ public class OpernSharePanel : MonoBehaviour {
         resultLineObj2.setContentSizeY(0);
         resultLineObj3.setContentSizeY(0);
         resultLineObj4.setContentSizeY(0);
-        float resultLineHeigth = 300;
-        ((RectTransform)resultLineObj1.transform).DOSizeDelta(new Vector2(32, exactlyPercent * resultLineHeigth), 0.4f).SetDelay(0.5f);
-        ((RectTransform)resultLineObj2.transform).DOSizeDelta(new Vector2(32, nicePercent * resultLineHeigth), 0.4f).SetDelay(0.7f);
-        ((RectTransform)resultLineObj3.transform).DOSizeDelta(new Vector2(32, goodPercent * resultLineHeigth), 0.4f).SetDelay(0.9f);
-        ((RectTransform)resultLineObj4.transform).DOSizeDelta(new Vector2(32, wrongPercent * resultLineHeigth), 0.4f).SetDelay(1.1f);
+        float resultLineHeight = 300;
+        ((RectTransform)resultLineObj1.transform).DOSizeDelta(new Vector2(32, exactlyPercent * resultLineHeight), 0.4f).SetDelay(0.5f);
+        ((RectTransform)resultLineObj2.transform).DOSizeDelta(new Vector2(32, nicePercent * resultLineHeight), 0.4f).SetDelay(0.7f);
+        ((RectTransform)resultLineObj3.transform).DOSizeDelta(new Vector2(32, goodPercent * resultLineHeight), 0.4f).SetDelay(0.9f);
+        ((RectTransform)resultLineObj4.transform).DOSizeDelta(new Vector2(32, wrongPercent * resultLineHeight), 0.4f).SetDelay(1.1f);
 
         resultNumText1.text = exactlyCount.ToString();
         resultNumText2.text = niceCount.ToString();
