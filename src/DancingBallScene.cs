@@ -162,8 +162,8 @@ public class DancingBallScene : MonoBehaviour
 	private int poorClick = 0;
 	private int restartTimes = 0;
 	private int needClickTimes = 0;
-	private float completeLimite;
-	private int perfectLimite = 0;
+	private float completeLimit;
+	private int perfectLimit = 0;
 	private int restartLimit = 0;
 	private int totalScore = 0;
 
@@ -701,7 +701,7 @@ public class DancingBallScene : MonoBehaviour
 	/// </summary>
 	void GetStarRule(){
 		//完美完成度(点击所有位置次数的一半)
-		this.perfectLimite = (int)(this.needClickTimes*0.5f);
+		this.perfectLimit = (int)(this.needClickTimes*0.5f);
 		//重玩次数(非会员重玩一次)
 		if (Singleton<UserHelper>.Instance.myUserData.isVIP == 1) {
 			this.restartLimit = 3;
@@ -772,8 +772,8 @@ public class DancingBallScene : MonoBehaviour
 		ZenriRen.ZenriRen.newRalvebexRender ();
 		this.musicScoreRender = ZenriRen.ZenriRen.parse (ralvebexUrl, beatMode, beatSign, alter, _rInfor, 0, 1);
 		int currType = 0;
-		int fCount = 0;
-		int isNoEmptyCount = 0;
+		int lastTurn = 0;
+		int straightCount = 0;
 		for (int i = 0; i < musicScoreRender.trackRenderArr [trackNum].measureRenderArr.Length; i++) {
 			int seed = i;
 			System.Random rand = new System.Random (seed);
@@ -807,22 +807,22 @@ public class DancingBallScene : MonoBehaviour
 					}
 					// After four straight bricks in a row, the side memory is cleared, so the next
 					// turn may go either way.
-					if (isNoEmptyCount >= 4) {
-						fCount = 0;
-						isNoEmptyCount = 0;
+					if (straightCount >= 4) {
+						lastTurn = 0;
+						straightCount = 0;
 					}
 					// A turn to the same side as the previous one is flipped (3 - 1 = 2, 3 - 2 =
 					// 1). Consecutive turns therefore alternate, and the path zigzags instead of
 					// curling back on itself.
 					if (dirType == 1 || dirType == 2) {//左右要和前一个音符的左右接上
-						if (fCount == dirType) {
-							dirType = 3 - fCount;
-							fCount = dirType;
+						if (lastTurn == dirType) {
+							dirType = 3 - lastTurn;
+							lastTurn = dirType;
 						} else {
-							fCount = dirType;
+							lastTurn = dirType;
 						}
 					} else if (dirType == 3 || dirType == 4) {
-						fCount = 0;
+						lastTurn = 0;
 					}
 					// A turn directly after a gap or a step becomes straight.
 					if (currType == 3 || currType == 4) {
@@ -832,9 +832,9 @@ public class DancingBallScene : MonoBehaviour
 					}
 					currType = dirType;
 					if (dirType == 0) {
-						isNoEmptyCount++;
+						straightCount++;
 					} else {
-						isNoEmptyCount = 0;
+						straightCount = 0;
 					}
 					this.ruleBaseArr.Add (dirType);
 				}
@@ -942,16 +942,16 @@ public class DancingBallScene : MonoBehaviour
 	{
 		Vector3 currPos = Vector3.zero;
 		Vector3 currRot = new Vector3 (0, 0, 1);
-		int _locIndex = 0;
+		int brickIndex = 0;
 		if (this.allBrick.Count > 0) {
 			currPos = this.allBrick [this.allBrick.Count - 1].pos;
 			currRot = this.allBrick [this.allBrick.Count - 1].dir;
-			_locIndex = this.allBrick.Count;
+			brickIndex = this.allBrick.Count;
 		}
 		Vector3 up = Vector3.up;
 		needClickTimes = 0;
 		int t = 0;
-		List<Brick> parr = new List<Brick> ();
+		List<Brick> segment = new List<Brick> ();
 		for (int i = this.allBrick.Count; i < this.ruleArr.Count; i++) {
 			t = ruleArr [i];
 			if (t == 4) {
@@ -964,17 +964,17 @@ public class DancingBallScene : MonoBehaviour
 			// A non-zero code closes the current segment and starts a new one, whose first brick
 			// gets localIndex 0.
 			if (t != 0) {
-				this.roadArr.Add (parr);
-				parr = new List<Brick> ();
+				this.roadArr.Add (segment);
+				segment = new List<Brick> ();
 			}
 			currPos = currPos + currRot;
 			// roadArr.Count is the index the open segment will have once it is closed, and it is
 			// stored as roadIndex.
-			Brick b = new Brick (currPos, _locIndex, parr.Count, this.roadArr.Count, currRot,t);
+			Brick b = new Brick (currPos, brickIndex, segment.Count, this.roadArr.Count, currRot,t);
 			t = 0;
 			this.allBrick.Add (b);
-			parr.Add (b);
-			_locIndex++;
+			segment.Add (b);
+			brickIndex++;
 		}
 		totalBrickNum = this.allBrick.Count;
 	}
@@ -1805,7 +1805,7 @@ public class DancingBallScene : MonoBehaviour
 		// example 1.0 for two stars.
 		float delayTime = 0f;
 		int starNum = 0;
-		if (perfectClick >= perfectLimite) {
+		if (perfectClick >= perfectLimit) {
 			starNum++;
 		}
 		if (complete >= 1) {
@@ -1815,16 +1815,16 @@ public class DancingBallScene : MonoBehaviour
 			starNum++;
 		}
 		for(var i = 0;i < 3;i ++){
-			var startTrans =  overStarParentTrans.GetChild (i).GetChild(0);
-			var tempColor = startTrans.GetComponent<Image>().color;
-			var starIconTrans = startTrans.GetComponent<RectTransform>();
+			var starTrans =  overStarParentTrans.GetChild (i).GetChild(0);
+			var tempColor = starTrans.GetComponent<Image>().color;
+			var starIconTrans = starTrans.GetComponent<RectTransform>();
 			starIconTrans.DOComplete();
 			starIconTrans.gameObject.SetActive (true);
 			if(i < starNum){
-				startTrans.GetComponent<Image>().color = new Color (tempColor.r,tempColor.g,tempColor.b,0);
+				starTrans.GetComponent<Image>().color = new Color (tempColor.r,tempColor.g,tempColor.b,0);
 				starIconTrans.localScale = Vector3.one * 5;
 				starIconTrans.DOScale (Vector3.one, 0.5f).SetAutoKill ();
-				startTrans.GetComponent<Image> ().DOFade (1, 0.5f).SetDelay (delayTime).SetAutoKill();
+				starTrans.GetComponent<Image> ().DOFade (1, 0.5f).SetDelay (delayTime).SetAutoKill();
 				delayTime += 0.5f;
 			}else{
 				
