@@ -1230,9 +1230,9 @@ public class DancingBallScene : MonoBehaviour
 		// right at random, which usually carries it off the road.
 		if (OnClickScreenBegin () && !canJump) {
 			if (this.allBrick.Count > this.roadIndex && this.nextBrick != null ) {
-				if (this.nextBrick.roadType == 3) {//向左跳
+				if (this.nextBrick.roadType == 3) {//跳过空缺
 					this.BeginJump (this.pertime * 2,3);
-				} else if (this.nextBrick.roadType == 4) {//向右跳
+				} else if (this.nextBrick.roadType == 4) {//跳上台阶
 					this.BeginJump (this.pertime,4);
 				} else if (this.nextBrick.localIndex == 0 && this.currentDir != this.nextBrick.dir) {//对没有交叉路口进行修正方向
 					// The turn is timed to reach the next brick's centre when currentTime reaches
