@@ -392,9 +392,9 @@ public class GuZhengManager : MonoBehaviour
         GameObject stringObj = null;
         Transform indexObj = null;
 
-        GameObject Point1 = null;
-        GameObject Point2 = null;
-        GameObject Point3 = null;
+        GameObject point1 = null;
+        GameObject point2 = null;
+        GameObject point3 = null;
         RectTransform point1rT = null;
         RectTransform point2rT = null;
         RectTransform point3rT = null;
@@ -407,12 +407,12 @@ public class GuZhengManager : MonoBehaviour
             leftStringObj = stringObj.transform.Find("LeftString/LeftTouch").gameObject;
             rightStringObj = stringObj.transform.Find("RightString/RightTouch").gameObject;
             indexObj.Find("NumText").GetComponent<Text>().text = guZhengStringDataList[value].numArr[stringObjArr.Length - 1 - i].ToString();
-            Point1 = indexObj.Find("Point1").gameObject;
-            Point2 = indexObj.Find("Point2").gameObject;
-            Point3 = indexObj.Find("Point3").gameObject;
-            point1rT = Point1.GetComponent<RectTransform>();
-            point2rT = Point2.GetComponent<RectTransform>();
-            point3rT = Point3.GetComponent<RectTransform>();
+            point1 = indexObj.Find("Point1").gameObject;
+            point2 = indexObj.Find("Point2").gameObject;
+            point3 = indexObj.Find("Point3").gameObject;
+            point1rT = point1.GetComponent<RectTransform>();
+            point2rT = point2.GetComponent<RectTransform>();
+            point3rT = point3.GetComponent<RectTransform>();
             point1rT.anchoredPosition = new Vector2(0, 5f);
             point2rT.anchoredPosition = new Vector2(0, -5f);
             point3rT.anchoredPosition = new Vector2(0, -15);
@@ -420,9 +420,9 @@ public class GuZhengManager : MonoBehaviour
             int curPointNumIndex = guZhengStringDataList[value].pointNumArr[stringObjArr.Length - 1 - i];
             if ((curPointNumIndex - 1) == 1)
             {
-                Point1.SetActive(true);
-                Point2.SetActive(true);
-                Point3.SetActive(false);
+                point1.SetActive(true);
+                point2.SetActive(true);
+                point3.SetActive(false);
                 if ((guZhengStringDataList[value].pointPosIndexArr[stringObjArr.Length - 1 - i] - 1) > 0)
                 {
                     point1rT.anchoredPosition = new Vector2(0, 45f);
@@ -431,9 +431,9 @@ public class GuZhengManager : MonoBehaviour
             }
             else if ((curPointNumIndex - 2) == 1)
             {
-                Point1.SetActive(true);
-                Point2.SetActive(true);
-                Point3.SetActive(true);
+                point1.SetActive(true);
+                point2.SetActive(true);
+                point3.SetActive(true);
                 if ((guZhengStringDataList[value].pointPosIndexArr[stringObjArr.Length - 1 - i] - 1) > 0)
                 {
                     point1rT.anchoredPosition = new Vector2(0, 45f);
@@ -443,9 +443,9 @@ public class GuZhengManager : MonoBehaviour
             }
             else if ((curPointNumIndex - 1) == 0)
             {
-                Point1.SetActive(true);
-                Point2.SetActive(false);
-                Point3.SetActive(false);
+                point1.SetActive(true);
+                point2.SetActive(false);
+                point3.SetActive(false);
                 if ((guZhengStringDataList[value].pointPosIndexArr[stringObjArr.Length - 1 - i] - 1) > 0)
                 {
                     point1rT.anchoredPosition = new Vector2(0, 45f);
@@ -453,9 +453,9 @@ public class GuZhengManager : MonoBehaviour
             }
             else
             {
-                Point1.SetActive(false);
-                Point2.SetActive(false);
-                Point3.SetActive(false);
+                point1.SetActive(false);
+                point2.SetActive(false);
+                point3.SetActive(false);
             }
             guZhengStringObjDic.Add(rightStringObj, guZhengStringDataList[value].tuneArr[stringObjArr.Length - 1 - i]);
             guZhengStringIndexDic.Add(leftStringObj, guZhengStringDataList[value].numArr[stringObjArr.Length - 1 - i]);
