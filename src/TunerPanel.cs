@@ -36,7 +36,7 @@ public class TunerPanel : MonoBehaviour
 
 
 
-    Color redcColor = ColorUtils.HexToColor("f53254");
+    Color redColor = ColorUtils.HexToColor("f53254");
     Color greenColor = ColorUtils.HexToColor("2BD57B");
     bool isShowMatch = false;
     bool isShowCursor = false;
@@ -214,7 +214,7 @@ public class TunerPanel : MonoBehaviour
     void Start()
     {
         cursorBgWidth = cursorObj.getParent().getContentRectSize().x;
-        cursorObj.setColor(redcColor);
+        cursorObj.setColor(redColor);
         UnityEngine.Debug.Log("宽度" + cursorBgWidth);
         resetCursor();
         initUI();
@@ -394,7 +394,7 @@ public class TunerPanel : MonoBehaviour
         }
     }
 
-    bool isMoveing = false;
+    bool isMoving = false;
     public void setToggleSuccess(Toggle toggle)
     {
         GameObject successMark = toggle.gameObject.getChildByName("SuccessMark");
@@ -407,13 +407,13 @@ public class TunerPanel : MonoBehaviour
         {
             index = 15;
         }
-        if (!isMoveing)
+        if (!isMoving)
         {
-            isMoveing = true;
+            isMoving = true;
             Vector3 toneOffset = uiWarpContent.getLocalPositionByIndex(index);
             uiWarpContent.content.DOAnchorPosY(-toneOffset.y, 0.5f).OnComplete(() =>
             {
-                isMoveing = false;
+                isMoving = false;
             }).SetAutoKill();
         }
     }
@@ -520,15 +520,15 @@ public class TunerPanel : MonoBehaviour
             cursorObj.setVisible(true);
             cursorObj.setPositionX(0f);
             cursorObj.setAlphaAll(1f);
-            cursorObj.setColorAll(redcColor);
+            cursorObj.setColorAll(redColor);
         }
         else
         {
-            StartCoroutine("resetCursorAnmi");
+            StartCoroutine("resetCursorAnim");
         }
     }
 
-    IEnumerator resetCursorAnmi()
+    IEnumerator resetCursorAnim()
     {
         int ms = 1601;
         float ftime = (float)ms / 1000f;
@@ -610,7 +610,7 @@ public class TunerPanel : MonoBehaviour
                 rightTailObj.setContentSizeX(0);
                 cursorObj.setPositionX(0f);
                 cursorObj.setColor(greenColor);
-                StopCoroutine("resetCursorAnmi");
+                StopCoroutine("resetCursorAnim");
                 showTuneSuccessAnimation();
                 showSuccessAnimation();
                 if (isAutoMode)
@@ -636,7 +636,7 @@ public class TunerPanel : MonoBehaviour
                     preCurOff = curCurOff;
                     preOff = curOff;
                 }
-                instance.StopCoroutine("resetCursorAnmi");
+                instance.StopCoroutine("resetCursorAnim");
                 if (!isShowSuccessAnim)
                 {
                     showCursorText(curOff);
@@ -709,7 +709,7 @@ public class TunerPanel : MonoBehaviour
         }
         else
         {
-            color = redcColor;
+            color = redColor;
             rightTailObj.setContentSizeX(offset);
             leftTailObj.setContentSizeX(0);
         }
