@@ -531,7 +531,7 @@ public class TunerPanel : MonoBehaviour
     IEnumerator resetCursorAnim()
     {
         int ms = 1601;
-        float ftime = (float)ms / 1000f;
+        float ftime = ms / 1000f;
         float alpha = 0;
         cursorObj.setVisible(true);
         float timeCount = 0f;
@@ -830,8 +830,7 @@ public class TunerPanel : MonoBehaviour
 
     bool checkToneData(ToneData toneData)
     {
-        bool flag = toneData.fre > 0;
-        return flag;
+        return toneData.fre > 0;
     }
 
     ToneData getEffectData(List<ToneData> toneDatas)

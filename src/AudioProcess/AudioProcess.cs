@@ -18,14 +18,8 @@ namespace AudioProcess
         public static int create(float rate, int mode, int ver)
         {
             if (PlatformUtil.isWin()) return 0; 
-            IntPtr tempOc = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(float)));
-            IntPtr tempVer = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(int)));
-            PtrConvert.PtrConvert.StructureToPtr(ver, tempVer, false);
-            PtrConvert.PtrConvert.StructureToPtr(rate, tempOc, false);
             audioProcessPtr = AudioProcess_Internal.audioProcess_new((int)rate);
             Debug.Log($"_________AudioProcess_______ audioProcess_new");
-            Marshal.FreeHGlobal(tempOc);
-            Marshal.FreeHGlobal(tempVer);
             Debug.Log($"_________AudioProcess_______ setFilterDB -54");
             AudioProcess_Internal.setFilterDB(-48);
             if(ApplicationData.Instance.android_audio_delay != -1) setAudioDelay(ApplicationData.Instance.android_audio_delay);           
@@ -126,7 +120,6 @@ namespace AudioProcess
             if (PlatformUtil.isWin()) return;
             IntPtr tempSoundArr = IntPtr.Zero;
             IntPtr temp_tuneArr = IntPtr.Zero;
-            IntPtr tempTempoArr = IntPtr.Zero;
             IntPtr tempSfft_referArr = IntPtr.Zero;
             IntPtr tempSfft_tieArr = IntPtr.Zero;
             IntPtr tempSfft_validArr = IntPtr.Zero;
@@ -134,7 +127,6 @@ namespace AudioProcess
             if (!PlatformUtil.isWin()) AudioProcess_Internal.audioProcess_audioDispatch(audioProcessPtr, tempAudioDispatch);
             if (tempSoundArr != IntPtr.Zero) Marshal.FreeHGlobal(tempSoundArr);
             if (temp_tuneArr != IntPtr.Zero) Marshal.FreeHGlobal(temp_tuneArr);
-            if (tempTempoArr != IntPtr.Zero) Marshal.FreeHGlobal(tempTempoArr);
             if(tempSfft_referArr != IntPtr.Zero) Marshal.FreeHGlobal(tempSfft_referArr);
             if(tempSfft_tieArr != IntPtr.Zero) Marshal.FreeHGlobal(tempSfft_tieArr);
             if(tempSfft_validArr != IntPtr.Zero) Marshal.FreeHGlobal(tempSfft_validArr);
@@ -354,8 +346,7 @@ namespace AudioProcess
         //解析数据
         public static ToneData[] convertToneDataArr(IntPtr ptr, int length)
         {
-            ToneData[] tuneDataArr = PtrConvert.PtrConvert.convertGenericArr<ToneData, Tuner.ToneData>(ptr, length, convertToneData);
-            return tuneDataArr;
+            return PtrConvert.PtrConvert.convertGenericArr<ToneData, Tuner.ToneData>(ptr, length, convertToneData);
         }
         static ToneData convertToneData(IntPtr ptr)
         {

@@ -33,7 +33,6 @@ namespace GameScoreSpace
 			arrPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(float)) * length);
 			PtrConvert.PtrConvert.StructureToPtr (arr, arrPtr, false);
 			gameScorePtr = GameScore_Internal.gameScore_init (arrPtr,length);
-			GameScore gameScoreTmp = convertGameScore (gameScorePtr);
 
 			Marshal.FreeHGlobal (arrPtr);
 		}

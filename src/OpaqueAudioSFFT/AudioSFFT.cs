@@ -131,8 +131,7 @@ namespace OpaqueAudioSFFT
 		public static float convertSoundToFre(byte[] tuneArr, int strIndex, 
             int fretIndex, int capo = 0){
 			int pitch = tuneArr[strIndex] + fretIndex + capo;
-			float fre = PitchUtil.getFreNew (pitch);
-			return fre;
+			return PitchUtil.getFreNew (pitch);
 		}
 
         /// <summary>

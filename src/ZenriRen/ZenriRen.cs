@@ -127,8 +127,7 @@ namespace ZenriRen {
 		public static MusicScoreRender ralvebex_associatePair(IntPtr ralvebexRenderPtr,int index1,int index2,float det){
 			if (ralvebexRenderPtr != IntPtr.Zero) {
 				IntPtr renderPtr = ZenriRen_Internal.ralvebexRender_associatePair (ralvebexRenderPtr, index1, index2, det);
-				MusicScoreRender res = ZenriRen.convertMusicScoreRender (renderPtr);
-				return res;
+				return ZenriRen.convertMusicScoreRender (renderPtr);
 			} else {
 				return new MusicScoreRender();
 			}
@@ -153,8 +152,7 @@ namespace ZenriRen {
 						ralvebexRenderPtr, trackIndex, celf, key, detOctave, indexArrPtr, indexLengthPtr);
 				Marshal.FreeHGlobal (indexArrPtr);
 				Marshal.FreeHGlobal (indexLengthPtr);
-				MusicScoreRender res = ZenriRen.convertMusicScoreRender (renderPtr);
-				return res;
+				return ZenriRen.convertMusicScoreRender (renderPtr);
 			} else {
 				return new MusicScoreRender();
 			}
@@ -174,8 +172,7 @@ namespace ZenriRen {
 			if (ralvebexRenderPtr != IntPtr.Zero) {
 				IntPtr renderPtr = ZenriRen_Internal.ralvebexRender_calBeatRenderForOctaveAB (
 						ralvebexRenderPtr, trackIndex, celf, key, detOctave, measureIndex, beatIndex, octaveAB);
-				MusicScoreRender res = ZenriRen.convertMusicScoreRender (renderPtr);
-				return res;
+				return ZenriRen.convertMusicScoreRender (renderPtr);
 			} else {
 				return new MusicScoreRender();
 			}
