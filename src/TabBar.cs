@@ -115,7 +115,7 @@ public class TabBar : MonoBehaviour {
 		textObj.setContentSizeX (itemWidth);
 		checkMark.setContentSizeX (itemWidth - tabPadding);
 		checkMark.setPositionX (posX);
-		ClickListener.Get (textObj, 0f).onClick = OnTabClcik;
+		ClickListener.Get (textObj, 0f).onClick = OnTabClick;
 		// Right edge of tab 0 plus one gap: 65+30+160 = 255, so tab 1's centre is 255+75 = 330.
 		boxX = itemWidth / 2 + tabSpace + posX;
 		for (int i = 1; i < tabArr.Length; i++) {
@@ -138,7 +138,7 @@ public class TabBar : MonoBehaviour {
 			temp.layer = textObj.gameObject.layer;
 			temp.transform.SetParent (contentGameObject.transform, false);
 			boxX += itemWidth + tabSpace;
-			ClickListener.Get (temp, 0f).onClick = OnTabClcik;
+			ClickListener.Get (temp, 0f).onClick = OnTabClick;
 		}
 	}
 
@@ -146,7 +146,7 @@ public class TabBar : MonoBehaviour {
 	/// tab按钮按击事件
 	/// </summary>
 	/// <param name="go">Go.</param>
-	void OnTabClcik(GameObject go) {
+	void OnTabClick(GameObject go) {
 		currCheckedTab.color = Color.black;
 		Text txt = go.GetComponent<Text> ();
 		txt.color = redTab;
