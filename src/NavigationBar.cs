@@ -63,9 +63,9 @@ public class NavigationBar : MonoBehaviour {
         }
         
         //显示该页面
-        CanvasGroup canvasGrop = curPanel.GetComponent<CanvasGroup>();
+        CanvasGroup canvasGroup = curPanel.GetComponent<CanvasGroup>();
         // ShowPanel reads the CanvasGroup without checking it, so one is added when missing.
-        if(canvasGrop == null)
+        if(canvasGroup == null)
         {
             curPanel.AddComponent<CanvasGroup>();
         }
