@@ -4,51 +4,37 @@ public class PlatformUtil
 {
     public static bool isAndroid()
     {
-        bool result = false;
-        result = Application.platform == RuntimePlatform.Android ;
-        return result;
+        return Application.platform == RuntimePlatform.Android;
     }
 
     public static bool isAndroidOrEditorSimulate()
     {
-        bool result = false;
-        result = true;
-        return result;
+        return true;
     }
 
     public static bool isWin()
     {
-        bool result = false;
-        result = Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.WindowsPlayer;
-        return result;
+        return Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.WindowsPlayer;
     }
 
     public static bool isWinEditor()
     {
-        bool result = false;
-        result = Application.platform == RuntimePlatform.WindowsEditor;
-        return result;
+        return Application.platform == RuntimePlatform.WindowsEditor;
     }
 
     public static bool isIOS()
     {
-        bool result = false;
-        result = Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.OSXEditor;
-        return result;
+        return Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.OSXEditor;
     }
 
     public static bool isEditor()
     {
-        bool result = false;
-        result = Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.OSXEditor;
-        return result;
+        return Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.OSXEditor;
     }
 
     public static bool isIpad()
     {
-        bool result = false;
-        result = false;
-        return result;
+        return false;
     }
 
     public static bool isiPhoneX()

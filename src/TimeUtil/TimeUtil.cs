@@ -8,9 +8,7 @@ namespace TimeUtil
 
         public static long currentMillisecond()
         {
-            long result = 0;
-            result = (DateTime.Now.ToUniversalTime().Ticks - 621355968000000000) / 10000;
-            return result;
+            return (DateTime.Now.ToUniversalTime().Ticks - 621355968000000000) / 10000;
         }
 
         public static string millisSecToStr(int _time, int mode, bool space = false)
