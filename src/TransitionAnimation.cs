@@ -14,14 +14,14 @@ public class TransitionAnimation : MonoBehaviour
         //Obj1
         animationObj = TransitionQuadNode;
         animationObj.setParent(gameObject);
-        animationObj.setScale((float)Screen.width, (float)Screen.height);
+        animationObj.setScale(Screen.width, Screen.height);
         animationObj.SetActive(true);
 
         //Obj2
         animationObj.setPositionZ(-10);
         backgroundObj = TransitionBGNode;
         backgroundObj.setParent(gameObject);
-        backgroundObj.setScale((float)Screen.width, (float)Screen.height);
+        backgroundObj.setScale(Screen.width, Screen.height);
         backgroundObj.SetActive(true);
         backgroundObj.setPositionZ(-11); 
 
