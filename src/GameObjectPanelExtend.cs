@@ -301,8 +301,7 @@ public static class GameObjectPanelExtend
 
 	public static int getChildrenCount(this GameObject gameObj)
 	{
-		int childCount = gameObj.transform.childCount;
-		return childCount;
+		return gameObj.transform.childCount;
 	}
 
 	public static GameObject getParent(this GameObject gameObj)

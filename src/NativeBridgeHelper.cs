@@ -54,8 +54,7 @@ public class NativeBridgeHelper : MonoBehaviour
         AndroidJavaObject diplayMetricsObj = new AndroidJavaObject("android.util.DisplayMetrics");
         currentActivity.Call<AndroidJavaObject>("getWindowManager").
                         Call<AndroidJavaObject>("getDefaultDisplay").Call("getMetrics", diplayMetricsObj);
-        float dpi = (diplayMetricsObj.Get<float>("xdpi") + diplayMetricsObj.Get<float>("ydpi")) * 0.5f;
-        return dpi;
+        return (diplayMetricsObj.Get<float>("xdpi") + diplayMetricsObj.Get<float>("ydpi")) * 0.5f;
     }
     
     //------------------服务器返回推送数量信息-----------
@@ -380,8 +379,7 @@ public class NativeBridgeHelper : MonoBehaviour
     {
         if (PlatformUtil.isAndroid())
         {
-            bool flag = getAndoridInstance().Call<bool>("getRecordPermisson");
-            return flag;
+            return getAndoridInstance().Call<bool>("getRecordPermisson");
         }
         return true;
     }

@@ -481,15 +481,12 @@ public class UtilTools
     /// </summary>
     /// <returns></returns>
     public static ulong currentMillisecond() {
-        ulong res = 0;
-        res = (ulong)(DateTime.Now.ToUniversalTime().Ticks - 621355968000000000L) / 10000;
-        return res;
+        return (ulong)(DateTime.Now.ToUniversalTime().Ticks - 621355968000000000L) / 10000;
     }
 
     public static long Ticks()
     {
-        long res = DateTime.Now.ToUniversalTime().Ticks;
-        return res;
+        return DateTime.Now.ToUniversalTime().Ticks;
     }
 
     /// <summary>
