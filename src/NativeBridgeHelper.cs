@@ -137,7 +137,7 @@ public class NativeBridgeHelper : MonoBehaviour
     {
         if (PlatformUtil.isAndroid())
         {
-            getAndoridInstance().Call("registerHeadsetStatusReceiver");
+            getAndroidInstance().Call("registerHeadsetStatusReceiver");
         }
     }
 
@@ -145,7 +145,7 @@ public class NativeBridgeHelper : MonoBehaviour
     {
         if (PlatformUtil.isAndroid())
         {
-            getAndoridInstance().Call("unregisterHeadsetStatusReceiver");
+            getAndroidInstance().Call("unregisterHeadsetStatusReceiver");
         }
     }
     //---------------plugin安卓音量键改变---------------------
@@ -154,7 +154,7 @@ public class NativeBridgeHelper : MonoBehaviour
     {
         if (PlatformUtil.isAndroid())
         {
-            getAndoridInstance().Call("registerVolumeChangeReceiver");
+            getAndroidInstance().Call("registerVolumeChangeReceiver");
         }
     }
 
@@ -162,7 +162,7 @@ public class NativeBridgeHelper : MonoBehaviour
     {
         if (PlatformUtil.isAndroid())
         {
-            getAndoridInstance().Call("unregisterVolumeChangeReceiver");
+            getAndroidInstance().Call("unregisterVolumeChangeReceiver");
         }
     }
 
@@ -172,7 +172,7 @@ public class NativeBridgeHelper : MonoBehaviour
         bool headset = false;
         if (PlatformUtil.isAndroid())
         {
-            int state = getAndoridInstance().Call<int>("getHeadsetStatus");
+            int state = getAndroidInstance().Call<int>("getHeadsetStatus");
             if (state == 1)
             {
                 headset = true;
@@ -191,7 +191,7 @@ public class NativeBridgeHelper : MonoBehaviour
         int volume = 0;
         if (PlatformUtil.isAndroid())
         {
-            volume = getAndoridInstance().Call<int>("getCurrentVolume");
+            volume = getAndroidInstance().Call<int>("getCurrentVolume");
         }
         return volume;
     }
@@ -201,7 +201,7 @@ public class NativeBridgeHelper : MonoBehaviour
         int volume = 0;
         if (PlatformUtil.isAndroid())
         {
-            volume = getAndoridInstance().Call<int>("getMaxVolume");
+            volume = getAndroidInstance().Call<int>("getMaxVolume");
         }
         return volume;
     }
@@ -211,7 +211,7 @@ public class NativeBridgeHelper : MonoBehaviour
     {
         if (PlatformUtil.isAndroid())
         {
-            getAndoridInstance().Call("deleteSelf");
+            getAndroidInstance().Call("deleteSelf");
         }
     }
     //-------------打开应用商店-----------------
@@ -220,7 +220,7 @@ public class NativeBridgeHelper : MonoBehaviour
     {
         if (PlatformUtil.isAndroid())
         {
-            getAndoridInstance().Call("openAppMarket",url);
+            getAndroidInstance().Call("openAppMarket",url);
         }
     }
 
@@ -228,7 +228,7 @@ public class NativeBridgeHelper : MonoBehaviour
     {
         if (PlatformUtil.isAndroid())
         {
-            getAndoridInstance().Call("launchWebBrowse",url);
+            getAndroidInstance().Call("launchWebBrowse",url);
         }
     }
 
@@ -241,7 +241,7 @@ public class NativeBridgeHelper : MonoBehaviour
         string releaseSign = "EE:4D:F6:5A:40:ED:8E:B3:2E:3B:F1:3B:7F:27:1C:BF:83:29:12:B3";//MD5:D6:04:49:AB:61:3B:1C:F6:5E:61:3F:4E:C2:52:1A:67
         if (PlatformUtil.isAndroid())
         {
-            string sign = getAndoridInstance().Call<string>("getSign");
+            string sign = getAndroidInstance().Call<string>("getSign");
             bool isRelease = releaseSign.Equals(sign);
             bool isDebug = debugSign.Equals(sign);
             bval = isRelease || isDebug;
@@ -256,7 +256,7 @@ public class NativeBridgeHelper : MonoBehaviour
         int type = 0;
         if (PlatformUtil.isAndroid())
         {
-            type = getAndoridInstance().Call<int>("getNativeTestType");
+            type = getAndroidInstance().Call<int>("getNativeTestType");
         }
         else
         {
@@ -270,7 +270,7 @@ public class NativeBridgeHelper : MonoBehaviour
         bool debugBuild = false;
         if (PlatformUtil.isAndroid())
         {
-            debugBuild = getAndoridInstance().Call<bool>("isDebugBuild");
+            debugBuild = getAndroidInstance().Call<bool>("isDebugBuild");
         }
         else if (PlatformUtil.isWinEditor())
         {
@@ -285,7 +285,7 @@ public class NativeBridgeHelper : MonoBehaviour
         bool debugBuild = false;
         if (PlatformUtil.isAndroid())
         {
-            debugBuild = getAndoridInstance().Call<bool>("isDebugBuild");
+            debugBuild = getAndroidInstance().Call<bool>("isDebugBuild");
         }
         return debugBuild;
     }
@@ -295,7 +295,7 @@ public class NativeBridgeHelper : MonoBehaviour
     {
         if (PlatformUtil.isAndroid())
         {
-            getAndoridInstance().Call("callTelephone", telephone);
+            getAndroidInstance().Call("callTelephone", telephone);
         }
         else
         {
@@ -311,7 +311,7 @@ public class NativeBridgeHelper : MonoBehaviour
     {
         if (PlatformUtil.isAndroid())
         {
-            getAndoridInstance().Call("addTag", tag);
+            getAndroidInstance().Call("addTag", tag);
         }
         else
         {
@@ -326,7 +326,7 @@ public class NativeBridgeHelper : MonoBehaviour
     {
         if (PlatformUtil.isAndroid())
         {
-            getAndoridInstance().Call("deleteTag", tag);
+            getAndroidInstance().Call("deleteTag", tag);
         }
         else
         {
@@ -344,7 +344,7 @@ public class NativeBridgeHelper : MonoBehaviour
     {
         if (PlatformUtil.isAndroid())
         {
-            getAndoridInstance().Call("cleanTag");
+            getAndroidInstance().Call("cleanTag");
         }
         else {
         }
@@ -358,7 +358,7 @@ public class NativeBridgeHelper : MonoBehaviour
     {
         if (PlatformUtil.isAndroid())
         {
-            getAndoridInstance().Call("setTags", tags);
+            getAndroidInstance().Call("setTags", tags);
         }
         else
         {
@@ -372,14 +372,14 @@ public class NativeBridgeHelper : MonoBehaviour
     {
         if (PlatformUtil.isAndroid())
         {
-            getAndoridInstance().Call("gotoPermissionSetting");
+            getAndroidInstance().Call("gotoPermissionSetting");
         }
     }
     public static bool getRecordPermisson()
     {
         if (PlatformUtil.isAndroid())
         {
-            return getAndoridInstance().Call<bool>("getRecordPermisson");
+            return getAndroidInstance().Call<bool>("getRecordPermisson");
         }
         return true;
     }
@@ -394,7 +394,7 @@ public class NativeBridgeHelper : MonoBehaviour
     {
         if (PlatformUtil.isAndroid())
         {
-            getAndoridInstance().Call("uploadVideo", filePath, key, token);
+            getAndroidInstance().Call("uploadVideo", filePath, key, token);
         }
         else
         {
@@ -406,7 +406,7 @@ public class NativeBridgeHelper : MonoBehaviour
     {
         if (PlatformUtil.isAndroid())
         {
-            getAndoridInstance().Call("CopyTextToClipboard", text);
+            getAndroidInstance().Call("CopyTextToClipboard", text);
         }
     }
 
@@ -414,7 +414,7 @@ public class NativeBridgeHelper : MonoBehaviour
     {
         if (PlatformUtil.isAndroid())
         {
-            getAndoridInstance().Call("openPic");
+            getAndroidInstance().Call("openPic");
         }
         else
         {
@@ -428,7 +428,7 @@ public class NativeBridgeHelper : MonoBehaviour
     {
         if (PlatformUtil.isAndroid())
         {
-            getAndoridInstance().Call("OpenDelayCal");
+            getAndroidInstance().Call("OpenDelayCal");
         }
     }
 
@@ -440,7 +440,7 @@ public class NativeBridgeHelper : MonoBehaviour
         }
         else
         {
-            getAndoridInstance().Call("isAppInstalled", pkgname);
+            getAndroidInstance().Call("isAppInstalled", pkgname);
         }
     }
 
@@ -457,7 +457,7 @@ public class NativeBridgeHelper : MonoBehaviour
         }
         else
         {
-            return getAndoridInstance().Call<bool>("isWechatInstalled");
+            return getAndroidInstance().Call<bool>("isWechatInstalled");
         }
     }
     /// <summary>
@@ -473,7 +473,7 @@ public class NativeBridgeHelper : MonoBehaviour
         }
         else
         {
-            getAndoridInstance().Call("openWXApp", appletName,path);
+            getAndroidInstance().Call("openWXApp", appletName,path);
         }
     }
 
@@ -508,7 +508,7 @@ public class NativeBridgeHelper : MonoBehaviour
         }
         else if (PlatformUtil.isAndroid())
         {
-            getAndoridInstance().Call("nativeBridge_openURL", url,mode);
+            getAndroidInstance().Call("nativeBridge_openURL", url,mode);
         }
     }
 
@@ -516,7 +516,7 @@ public class NativeBridgeHelper : MonoBehaviour
     {
         if (PlatformUtil.isAndroid())
         {
-            getAndoridInstance().Call("nativeInfo_payWithCharge", charge);
+            getAndroidInstance().Call("nativeInfo_payWithCharge", charge);
         }
        
     }
@@ -542,7 +542,7 @@ public class NativeBridgeHelper : MonoBehaviour
         if (PlatformUtil.isAndroid())
         {
             int mtype = (int)type;
-            getAndoridInstance().Call("ShareUrl", url, content, mtype);
+            getAndroidInstance().Call("ShareUrl", url, content, mtype);
         }
     }
     public static void ShareImage(string imagePath, SSDKPlatformType type)
@@ -550,7 +550,7 @@ public class NativeBridgeHelper : MonoBehaviour
         if (PlatformUtil.isAndroid())
         {
             int mtype = (int)type;
-            getAndoridInstance().Call("ShareImage", imagePath,mtype);
+            getAndroidInstance().Call("ShareImage", imagePath,mtype);
         }
           
     }
@@ -559,7 +559,7 @@ public class NativeBridgeHelper : MonoBehaviour
         Debug.Log("share url " + imgUrl);
         if (PlatformUtil.isAndroid())
         {
-            getAndoridInstance().Call("share", imgUrl, 0);
+            getAndroidInstance().Call("share", imgUrl, 0);
         }
     }
 
@@ -613,7 +613,7 @@ public class NativeBridgeHelper : MonoBehaviour
         }
         if (PlatformUtil.isAndroid())
         {
-            channelName = getAndoridInstance().Call<string>("getChannel");
+            channelName = getAndroidInstance().Call<string>("getChannel");
         }
         else
         {
@@ -628,7 +628,7 @@ public class NativeBridgeHelper : MonoBehaviour
         bool hasNavigationBar = false;
         if (PlatformUtil.isAndroid())
         {
-            hasNavigationBar = getAndoridInstance().Call<bool>("hasNavigationBar");
+            hasNavigationBar = getAndroidInstance().Call<bool>("hasNavigationBar");
         }
         return hasNavigationBar;
     }
@@ -637,7 +637,7 @@ public class NativeBridgeHelper : MonoBehaviour
     {
         if (PlatformUtil.isAndroid())
         {
-            getAndoridInstance().Call("updateApk", apkUrl);
+            getAndroidInstance().Call("updateApk", apkUrl);
         }
     }
 
@@ -647,7 +647,7 @@ public class NativeBridgeHelper : MonoBehaviour
         string headers = null;
         if (PlatformUtil.isAndroid())
         {
-            headers = getAndoridInstance().Call<string>("getRequestHeaderDictStr");
+            headers = getAndroidInstance().Call<string>("getRequestHeaderDictStr");
         }
         else
         {
@@ -673,7 +673,7 @@ public class NativeBridgeHelper : MonoBehaviour
     public void sendUrl2Android(string url)
     {
         Debug.Log("sendUrl2Android____________" + url);
-        getAndoridInstance().Call("cropImageUri", url);
+        getAndroidInstance().Call("cropImageUri", url);
     }
     //是否支持蓝牙
     public static bool isBluetoothEnable()
@@ -681,7 +681,7 @@ public class NativeBridgeHelper : MonoBehaviour
         bool enable = true;
         if (PlatformUtil.isAndroid())
         {
-            enable = getAndoridInstance().Call<bool>("isBlueToothEnable");
+            enable = getAndroidInstance().Call<bool>("isBlueToothEnable");
         }
         return enable;
     }
@@ -691,7 +691,7 @@ public class NativeBridgeHelper : MonoBehaviour
         string registrationID = string.Empty;
         if (PlatformUtil.isAndroid())
         {
-          registrationID = getAndoridInstance().Call <string>("getRegistrationID");
+          registrationID = getAndroidInstance().Call <string>("getRegistrationID");
         }
         return registrationID;
     }
@@ -701,7 +701,7 @@ public class NativeBridgeHelper : MonoBehaviour
         int progress = 0;
         if (PlatformUtil.isAndroid())
         {
-            progress = getAndoridInstance().Call<int>("updateVolume", off > 0.0f);
+            progress = getAndroidInstance().Call<int>("updateVolume", off > 0.0f);
         }
         return progress;
     }
@@ -712,7 +712,7 @@ public class NativeBridgeHelper : MonoBehaviour
 
         if (PlatformUtil.isAndroid())
         {
-            progress = getAndoridInstance().Call<int>("updateBrightness", off);
+            progress = getAndroidInstance().Call<int>("updateBrightness", off);
         }
         return progress;
     }
@@ -721,7 +721,7 @@ public class NativeBridgeHelper : MonoBehaviour
     {
         if (PlatformUtil.isAndroid())
         {
-            getAndoridInstance().Call("enableBluetooth");
+            getAndroidInstance().Call("enableBluetooth");
         }
     }
 
@@ -863,7 +863,7 @@ public class NativeBridgeHelper : MonoBehaviour
         bIsFlashLightOn = false;
     }
     static AndroidJavaObject currentActivityObj;
-    public static AndroidJavaObject getAndoridInstance()
+    public static AndroidJavaObject getAndroidInstance()
     {
         if (currentActivityObj == null)
         {
