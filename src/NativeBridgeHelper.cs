@@ -51,10 +51,10 @@ public class NativeBridgeHelper : MonoBehaviour
     {
         var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         var currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-        AndroidJavaObject diplayMetricsObj = new AndroidJavaObject("android.util.DisplayMetrics");
+        AndroidJavaObject displayMetricsObj = new AndroidJavaObject("android.util.DisplayMetrics");
         currentActivity.Call<AndroidJavaObject>("getWindowManager").
-                        Call<AndroidJavaObject>("getDefaultDisplay").Call("getMetrics", diplayMetricsObj);
-        return (diplayMetricsObj.Get<float>("xdpi") + diplayMetricsObj.Get<float>("ydpi")) * 0.5f;
+                        Call<AndroidJavaObject>("getDefaultDisplay").Call("getMetrics", displayMetricsObj);
+        return (displayMetricsObj.Get<float>("xdpi") + displayMetricsObj.Get<float>("ydpi")) * 0.5f;
     }
     
     //------------------服务器返回推送数量信息-----------
