@@ -34,7 +34,7 @@ public class AISceneManager : UnitySingleton<AISceneManager>
     private Dictionary<string, string> _currentParamsDict;
     private Scene _initScene;
 	private Scene _lastScene;
-    private Scene _cureentScene;
+    private Scene _currentScene;
     
 	
 	public void Init(){
@@ -182,7 +182,7 @@ public class AISceneManager : UnitySingleton<AISceneManager>
     
     private void SceneManager_secneLoaded(Scene scene, LoadSceneMode mode){
 		DisableScene(_lastScene);
-        _cureentScene = scene; 
+        _currentScene = scene; 
         _loadedSceneStack.Push(scene);
 		SceneManager.SetActiveScene (scene);
 		Debug.Log ("SceneManager_secneLoaded [" + scene.name + "] Loaded. ");
