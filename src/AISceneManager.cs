@@ -39,7 +39,7 @@ public class AISceneManager : UnitySingleton<AISceneManager>
 	
 	public void Init(){
 		_initScene = SceneManager.GetActiveScene ();
-        SceneManager.sceneLoaded += SceneManager_secneLoaded;
+        SceneManager.sceneLoaded += SceneManager_sceneLoaded;
 	}
 
 
@@ -180,12 +180,12 @@ public class AISceneManager : UnitySingleton<AISceneManager>
     
     
     
-    private void SceneManager_secneLoaded(Scene scene, LoadSceneMode mode){
+    private void SceneManager_sceneLoaded(Scene scene, LoadSceneMode mode){
 		DisableScene(_lastScene);
         _currentScene = scene; 
         _loadedSceneStack.Push(scene);
 		SceneManager.SetActiveScene (scene);
-		Debug.Log ("SceneManager_secneLoaded [" + scene.name + "] Loaded. ");
+		Debug.Log ("SceneManager_sceneLoaded [" + scene.name + "] Loaded. ");
     }
 
     /// <summary>
