@@ -195,7 +195,6 @@ public class AISceneManager : UnitySingleton<AISceneManager>
     void DisableSceneSystem(Scene scene)
     {
 		GameObject[] parentObjects = scene.GetRootGameObjects();
-		var go_count = parentObjects.Length;
         foreach (var item in parentObjects)
         {
             var audioListener = item.GetComponent<AudioListener>();
@@ -219,7 +218,6 @@ public class AISceneManager : UnitySingleton<AISceneManager>
         }
 
         GameObject[] parentObjects = scene.GetRootGameObjects();
-		var go_count = parentObjects.Length;
 		foreach(var item in parentObjects){
             item.SetActive(false);
 		}
@@ -230,7 +228,6 @@ public class AISceneManager : UnitySingleton<AISceneManager>
     private void EnableScene(Scene scene)
     {
 		GameObject[] rootObjects = scene.GetRootGameObjects();
-		var go_count = rootObjects.Length;
         
 		foreach(var item in rootObjects){
             item.SetActive(true);
@@ -251,7 +248,6 @@ public class AISceneManager : UnitySingleton<AISceneManager>
     }
 
 	private Scene getLastScene(){
-		Scene scene = SceneManager.GetSceneAt(SceneManager.sceneCount - 1);
-        return scene;
+		return SceneManager.GetSceneAt(SceneManager.sceneCount - 1);
     }
 }
