@@ -28,7 +28,7 @@ public class ObjectPool
     /// </summary>
     private readonly Dictionary<string, int> sizeDict;
 
-    private static readonly ObjectPool _instance1 = new ObjectPool();
+    private static readonly ObjectPool _eagerInstance = new ObjectPool();
     private static volatile ObjectPool _instance2;
     private static object _lock = new object();
 
@@ -39,7 +39,7 @@ public class ObjectPool
         sizeDict = new Dictionary<string, int>();
     }
 
-    private static ObjectPool getInstance1() { return _instance1; }
+    private static ObjectPool getEagerInstance() { return _eagerInstance; }
 
     private static ObjectPool getInstance2()
     {
@@ -54,7 +54,7 @@ public class ObjectPool
         return _instance2;
     }
 
-    public static ObjectPool getInstance() { return getInstance1(); }
+    public static ObjectPool getInstance() { return getEagerInstance(); }
 
     public GameObject rootObject;
 
