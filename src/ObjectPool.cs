@@ -29,7 +29,7 @@ public class ObjectPool
     private readonly Dictionary<string, int> sizeDict;
 
     private static readonly ObjectPool _eagerInstance = new ObjectPool();
-    private static volatile ObjectPool _instance2;
+    private static volatile ObjectPool _lazyInstance;
     private static object _lock = new object();
 
     private ObjectPool()
@@ -41,17 +41,17 @@ public class ObjectPool
 
     private static ObjectPool getEagerInstance() { return _eagerInstance; }
 
-    private static ObjectPool getInstance2()
+    private static ObjectPool getLazyInstance()
     {
-        if (_instance2 == null)
+        if (_lazyInstance == null)
         {
             lock (_lock)
             {
-                if (_instance2 == null) _instance2 = new ObjectPool();
+                if (_lazyInstance == null) _lazyInstance = new ObjectPool();
             }
         }
 
-        return _instance2;
+        return _lazyInstance;
     }
 
     public static ObjectPool getInstance() { return getEagerInstance(); }
