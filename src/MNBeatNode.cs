@@ -393,7 +393,7 @@ public class MNBeatNode : CCNode {
 					}
 				}
 
-				float argXOffset = headWidth + this.stemWidth + (float)doubleDottedIndex * (float)headWidth;
+				float argXOffset = headWidth + this.stemWidth + doubleDottedIndex * headWidth;
 
 				for (int j = 0; j < noteLength; j++) {
                     noteRender = noteRenderArr[j];
@@ -647,8 +647,8 @@ public class MNBeatNode : CCNode {
 				float maxOffsetY;
 				float minOffsetY;
 
-				minOffsetY = (float)this.beatRender.noteRenderLinearArr [0].positionIndex / 2f * this.spaceHeight;
-				maxOffsetY = (float)this.beatRender.noteRenderLinearArr [this.beatRender.length-1].positionIndex/2f * this.spaceHeight;
+				minOffsetY = this.beatRender.noteRenderLinearArr [0].positionIndex / 2f * this.spaceHeight;
+				maxOffsetY = this.beatRender.noteRenderLinearArr [this.beatRender.length-1].positionIndex/2f * this.spaceHeight;
 				if (minOffsetY > maxOffsetY) {
 					minOffsetY += this.spaceHeight/2;
 					maxOffsetY -= this.spaceHeight/2;
@@ -1268,7 +1268,7 @@ public class MNBeatNode : CCNode {
 			sbyte[] fingerArr;
 
 			int noteLength = this.beatRender.noteRenderLinearArr.Length;
-			fingerArr = new sbyte[(int)noteLength];
+			fingerArr = new sbyte[noteLength];
 			for (int i = 0; i < noteLength; i++) {
 				fingerArr [i] = -2;
 			}

@@ -278,7 +278,7 @@ public class MNMeasureNode : CCNode {
 						g_barItem = this.spriteNode.createWithSpriteFrame(this.spriteSet.unit44);
 						barWidth = endX - startX + this.stemWidth;
 						barHeightDiff = barWidth * kX;
-						barLength = (int)Mathf.Sqrt((float)(barWidth * barWidth + barHeightDiff * barHeightDiff));
+						barLength = (int)Mathf.Sqrt(barWidth * barWidth + barHeightDiff * barHeightDiff);
 						curWidth = barLength / scaleX;
 						curHeight = this.spaceHeight / 2 / scaleX;
 

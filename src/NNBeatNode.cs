@@ -46,13 +46,13 @@ public class NNBeatNode : CCNode {
                 int numbered = noteRenderLinearArr[i].numbered;
                 int octave = noteRenderLinearArr[i].octave;
                 if (i > 0 && octave < 0) {
-                    position.y += Math.Abs(octave * ((float)this.spriteSet.dotted.rect.height * 0.6f + radius / 4)) + radius / 4;
+                    position.y += Math.Abs(octave * (this.spriteSet.dotted.rect.height * 0.6f + radius / 4)) + radius / 4;
                 }
 
                 this.minY = Math.Min(this.minY, position.y);
                 this.maxY = Math.Max(this.maxY, position.y);
 
-                this.notePosYDict[(int)noteRenderLinearArr[i].index] = position.y;
+                this.notePosYDict[noteRenderLinearArr[i].index] = position.y;
 
                 float deltaHeight = this.drawNum(noteRenderLinearArr[i], numbered, octave, position);
                 position.y += this.spriteSet.noteBackground.rect.height + deltaHeight + radius / 4;
@@ -60,7 +60,7 @@ public class NNBeatNode : CCNode {
         }
         else {
             if (this.beatRender.isEmpty == 0) {
-                this.notePosYDict[(int)this.beatRender.noteRenderLinearArr[0].index] = 0;
+                this.notePosYDict[this.beatRender.noteRenderLinearArr[0].index] = 0;
             }
 
             ZenriRen.NoteRender noteRenderLinear = (this.beatRender.isEmpty == 0) ? this.beatRender.noteRenderLinearArr[0] : new ZenriRen.NoteRender();
@@ -80,7 +80,7 @@ public class NNBeatNode : CCNode {
         float spaceHeight = this.radius / 2;
         float s = this.radius / 4;
         float u = this.radius * 2;
-        float dottedHeight = (float)this.spriteSet.dotted.rect.height * 0.6f;
+        float dottedHeight = this.spriteSet.dotted.rect.height * 0.6f;
 
         float posX = 0;
         float posY = point.y;
@@ -169,7 +169,7 @@ public class NNBeatNode : CCNode {
             }
         }
 
-        return octave > 0 ? Math.Abs(octave * ((float)this.spriteSet.dotted.rect.height * 0.6f + this.radius / 4)) : 0;
+        return octave > 0 ? Math.Abs(octave * (this.spriteSet.dotted.rect.height * 0.6f + this.radius / 4)) : 0;
     }
 
     private void drawDotted() {
@@ -216,7 +216,7 @@ public class NNBeatNode : CCNode {
                         float width = this.beatRenderArr[this.beatRender.beatRenderIndex - 1].beatWidth;
                         float height = sizeInPixels.y * 0.6f;
                         float posX = -width + this.spriteSet.noteBackground.rect.width / 2;
-                        float posY = this.notePosYDict[(int)noteRender.index] + this.spriteSet.noteBackground.rect.height - 2;
+                        float posY = this.notePosYDict[noteRender.index] + this.spriteSet.noteBackground.rect.height - 2;
 
                         tileNode.setContentSize(new Vector2(width, height));
                         tileNode.setAnchorPoint(new Vector2(0, 0));
@@ -279,7 +279,7 @@ public class NNBeatNode : CCNode {
             if (count != 0) {
                 Sprite sprite = this.spriteSet.yaoyin;
 
-                offsetX = (float)this.spriteSet.noteBackground.rect.width;
+                offsetX = this.spriteSet.noteBackground.rect.width;
 
                 point.x = offsetX - 5;
                 point.y = 5;
