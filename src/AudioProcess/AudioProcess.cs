@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using System.Linq;
 using UnityEngine;
 using PtrConvert;
+using GameScoreSpace;
 
 namespace AudioProcess
 {
@@ -102,18 +103,18 @@ namespace AudioProcess
         public static int getNewStatus(int status, int offsetTime)
         {
             if (status == 0)
-                return 0;
+                return (int)ScoreStatus.Miss;
             if (offsetTime >= -3 && offsetTime <= 3)
             {
-                return 5;
+                return (int)ScoreStatus.Exactly;
             }
             else if (offsetTime>3) {
-                return 4;
+                return (int)ScoreStatus.Nice;
             }
             else if(offsetTime <-3) {
-                return 1;
+                return (int)ScoreStatus.Good;
             }
-            return 0;
+            return (int)ScoreStatus.Miss;
         }
         public static void audioDispatch(AudioEvent audioEvent)
         {
